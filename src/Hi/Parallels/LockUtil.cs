@@ -1,0 +1,34 @@
+namespace Hi.Parallels;
+
+public static class LockUtil
+{
+    /// <summary>
+    /// Enters the monitor now; exit happens when the returned object is disposed, so use it in a
+    /// using block.
+    /// </summary>
+    public static IDisposable Lock(this object obj)
+    {
+        return new MonitorLock(obj);
+    }
+
+    private sealed class MonitorLock : IDisposable
+    {
+        object? data;
+        public MonitorLock(object d)
+        {
+            data = d;
+            Monitor.Enter(d);
+        }
+
+        public void Dispose()
+        {
+            // Clearing the reference makes a second Dispose a no-op instead of an unmatched
+            // Monitor.Exit.
+            if(data != null)
+            {
+                Monitor.Exit(data);
+                data = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MinoVel.FileLines
+{
+    /// <summary>
+    /// Produces a FileLineIndex value.
+    /// </summary>
+    public interface IGetFileLineIndex
+    {
+        FileLineIndex GetFileLineIndex();
+    }
+}

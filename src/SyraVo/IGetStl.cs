@@ -1,0 +1,10 @@
+namespace SyraVo
+{
+    /// <summary>
+    /// Returns a mesh for this object.
+    /// </summary>
+    public interface IGetStl
+    {
+        Stl GetStl();
+    }
+}

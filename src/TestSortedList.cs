@@ -1,6 +1,6 @@
 internal class TestSortedList
 {
-    private static void Run()
+    internal static void Run()
 	{
         System.Console.WriteLine(ml.pu.A());
         int passed = 0;
@@ -196,7 +196,7 @@ internal class TestSortedList
 		Check(() =>
 		{
             var range = MinoVel.Collections.SortedListUtil.GetIndexRangeByKeyBoundary(longList, 25, true, 55, true);
-			return range is not null && range.min == 1 && range.max == 4;
+			return range is not null && range.min == 1 && range.max == 5;
 		},
 		ml.pu.k(),
 		ref passed,
@@ -204,8 +204,8 @@ internal class TestSortedList
 
 		Check(() =>
 		{
-			// With the upper bound exclusive, 55 still lies between keys 50 and 60, so the result
-			// matches the inclusive case: max stays index 4 (key 50).
+			// Without the end ceiling, the range stops at the floor of 55, index 4 (key 50), one
+			// short of the inclusive case's ceiling index 5 (key 60).
 			var range = MinoVel.Collections.SortedListUtil.GetIndexRangeByKeyBoundary(longList, 25, true, 55, false);
 			return range is not null && range.min == 1 && range.max == 4;
 		},
@@ -216,10 +216,10 @@ internal class TestSortedList
 		Check(() =>
 		{
 			// An exclusive lower bound of 25 moves min from index 1 (key 20) to index 2 (key 30).
-			// Judging by this and the inclusive case, the inclusive flag widens the range to the
-			// floor entry below a key that isn't present.
+			// Each inclusive flag widens the range to the entry beyond a key that isn't present:
+			// the floor below the begin, the ceiling above the end (index 5, key 60).
 			var range = MinoVel.Collections.SortedListUtil.GetIndexRangeByKeyBoundary(longList, 25, false, 55, true);
-			return range is not null && range.min == 2 && range.max == 4;
+			return range is not null && range.min == 2 && range.max == 5;
 		},
 		ml.pu.l(),
 		ref passed,
@@ -247,8 +247,8 @@ internal class TestSortedList
 
 		Check(() =>
 		{
-			// Window 1..5 covers indices 1 through 4 here, so the result matches the unwindowed
-			// call with the same bounds.
+			// Window 1..5 covers indices 1 through 4, so the ceiling of 55 (index 5) lies outside
+			// it and the end falls back to its floor, index 4.
 			var range = MinoVel.Collections.SortedListUtil.GetIndexRangeByKeyBoundary(longList, 25, true, 55, true, 1, 5);
 			return range is not null && range.min == 1 && range.max == 4;
 		},

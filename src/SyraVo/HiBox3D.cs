@@ -2,10 +2,6 @@ namespace SyraVo;
 using MinoVel;
 using pu = ml.pu;
 
-public interface IExpandToBox3d {
-    public void ExpandToBox3d(ref box3d_t dst);
-}
-
 public struct box3d_t(vec3d_t min, vec3d_t max) : IExpandToBox3d, IEquatable<box3d_t>, IWriteBin, IFormattable, IToPresentDto {
     public vec3d_t Min = min;
     public vec3d_t Max = max;

@@ -1,6 +1,6 @@
 namespace SyraVo;
 
-using Common;
+using MinoVel;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

@@ -201,9 +201,9 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 					latestFlag = 1;
 				} else {
 					// Crossing point on the edge where the weight interpolates to zero; e.g.
-					// weights 2 and -1 put it one third of the way from p0 to p1. It goes into
+					// weights 2 and -1 put it two thirds of the way from p0 to p1. It goes into
 					// both polygons so they share the cut.
-					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.Interpolate( weight0, weight1, 0d ) );
+					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
 					list_flag1.Add( junction );
 
 					list_flagMinus1.Add( junction );
@@ -216,7 +216,7 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 					list_flagMinus1.Add( p1 );
 					latestFlag = -1;
 				} else {
-					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.Interpolate( weight0, weight1, 0d ) );
+					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
 					list_flagMinus1.Add( junction );
 
 					list_flag1.Add( junction );

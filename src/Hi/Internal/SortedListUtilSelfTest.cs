@@ -5,7 +5,7 @@ namespace Hi.Internal;
 
 internal class SortedListUtilSelfTest
 {
-    private static void Run()
+    internal static void Run()
     {
         // Prints a header, then runs each floor-search case once per hint and a single range case.
         // The process exits with code 1 if any check fails.

@@ -17,7 +17,7 @@ public struct vec2d : IEquatable<vec2d>
         this.y = y;
     }
 
-    public vec2d(Vec2d src)
+    public vec2d(vec2d_t src)
     {
         x = src.x;
         y = src.y;

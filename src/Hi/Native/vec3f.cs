@@ -23,7 +23,7 @@ public struct vec3f : IEquatable<vec3f>
     /// <summary>
     /// Narrowing from double loses precision; values beyond float range become infinity.
     /// </summary>
-    public vec3f(Vec3d src)
+    public vec3f(vec3d_t src)
     {
         x = (float)src.x;
         y = (float)src.y;

@@ -8,22 +8,22 @@ public static class NumericUtil
 {
     public static double GetFeedrate_mmdmin(this IGetFeedrate src)
     {
-        return Geom.MathUtil.Convert_mmds_To_mmdmin(src.GetFeedrate_mmds());
+        return SyraVo.MathUtil.Convert_mmds_To_mmdmin(src.GetFeedrate_mmds());
     }
 
     public static void SetFeedrate_mmdmin(this ISetFeedrate src, double feedrate_mmdmin)
     {
-        src.SetFeedrate_mmds(Geom.MathUtil.Convert_mmdmin_To_mmds(feedrate_mmdmin));
+        src.SetFeedrate_mmds(SyraVo.MathUtil.Convert_mmdmin_To_mmds(feedrate_mmdmin));
     }
 
     public static double GetSpindleSpeed_rpm (this IGetSpindleSpeed src)
     {
-        return Geom.MathUtil.Convert_radds_To_rpm(src.GetSpindleSpeed_radds());
+        return SyraVo.MathUtil.Convert_radds_To_rpm(src.GetSpindleSpeed_radds());
     }
 
     public static void SetSpindleSpeed_rpm(this ISetSpindleSpeed src, double spindleSpeed_rpm)
     {
-        src.SetSpindleSpeed_radds(Geom.MathUtil.Convert_rpm_To_radds(spindleSpeed_rpm));
+        src.SetSpindleSpeed_radds(SyraVo.MathUtil.Convert_rpm_To_radds(spindleSpeed_rpm));
     }
 
     /// <summary>

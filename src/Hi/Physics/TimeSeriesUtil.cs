@@ -23,17 +23,17 @@ public static class TimeSeriesUtil
     {
         var searchResult = SortedListUtil.GetFloorListIndex(timeVsValueContour, t, out var startIndex);
         // An exact time match returns the stored value and skips interpolation.
-        if (searchResult == Common.SearchResult.CriticalFound)
+        if (searchResult == MinoVel.SearchResult.CriticalFound)
         {
             return timeVsValueContour.Values[startIndex];
         }
-        else if(searchResult == Common.SearchResult.NotExisted)
+        else if(searchResult == MinoVel.SearchResult.NotExisted)
         {
             // When t is before the first key, the first sample is used as the lower end.
             startIndex = 0;
         }
 
-        if(SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == Common.SearchResult.NotExisted)
+        if(SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == MinoVel.SearchResult.NotExisted)
         {
             // When t is after the last key, the last sample becomes the upper end, so the ratio is
             // taken against the final segment.
@@ -54,16 +54,16 @@ public static class TimeSeriesUtil
                               double t)
     {
         var searchResult = SortedListUtil.GetFloorListIndex(timeVsValueContour, t, out var startIndex);
-        if (searchResult == Common.SearchResult.CriticalFound)
+        if (searchResult == MinoVel.SearchResult.CriticalFound)
         {
             return timeVsValueContour.Values[startIndex];
         }
-        else if (searchResult == Common.SearchResult.NotExisted)
+        else if (searchResult == MinoVel.SearchResult.NotExisted)
         {
             startIndex = 0;
         }
 
-        if (SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == Common.SearchResult.NotExisted)
+        if (SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == MinoVel.SearchResult.NotExisted)
         {
             terminalIndex = timeVsValueContour.Count - 1;
         }
@@ -78,16 +78,16 @@ public static class TimeSeriesUtil
                               TimeSpan t)
     {
         var searchResult = ListUtil.GetFloorIndex(timeVsValueContour, t, (e, time) => e.Timecode.CompareTo(time), out var startIndex);
-        if (searchResult == Common.SearchResult.CriticalFound)
+        if (searchResult == MinoVel.SearchResult.CriticalFound)
         {
             return timeVsValueContour[startIndex].value;
         }
-        else if (searchResult == Common.SearchResult.NotExisted)
+        else if (searchResult == MinoVel.SearchResult.NotExisted)
         {
             startIndex = 0;
         }
 
-        if (ListUtil.GetCeilIndex(timeVsValueContour, t, (e, time) => e.Timecode.CompareTo(time), out int terminalIndex) == Common.SearchResult.NotExisted)
+        if (ListUtil.GetCeilIndex(timeVsValueContour, t, (e, time) => e.Timecode.CompareTo(time), out int terminalIndex) == MinoVel.SearchResult.NotExisted)
         {
             terminalIndex = timeVsValueContour.Count - 1;
         }

@@ -17,12 +17,12 @@ namespace Hi.Physics
 
         public override string ToString()
         {
-            return new Geom.vec2d_t(Timecode.TotalSeconds, value).ToString();
+            return new SyraVo.vec2d_t(Timecode.TotalSeconds, value).ToString();
         }
 
         public string ToString(string format)
         {
-            return new Geom.vec2d_t(Timecode.TotalSeconds, value).ToString(format);
+            return new SyraVo.vec2d_t(Timecode.TotalSeconds, value).ToString(format);
         }
 
         /// <summary>

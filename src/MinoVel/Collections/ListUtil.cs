@@ -1,5 +1,4 @@
 using System.Numerics;
-using MinoVel.Extensions.SystemCoreExtensions;
 using SyraVo;
 
 namespace MinoVel.Collections

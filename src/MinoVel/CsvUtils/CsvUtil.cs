@@ -68,6 +68,7 @@ public static class CsvUtil
         var csvKit = new CsvOutputKit(prefixTitleList);
         foreach (var r in rows)
         {
+            csvKit.BuildCsvTitleByCsvRow(r);
             yield return csvKit.GetCsvRowText(r);
         }
         yield return csvKit.GetCsvTitle();

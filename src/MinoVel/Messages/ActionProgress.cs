@@ -33,7 +33,7 @@ namespace MinoVel.Messages
                 // Exceptions are checked before IMessage, so an exception type that also
                 // implements IMessage is logged as a plain error.
                 if (report is Exception ex)
-                    logger.LogError(ex, "Message: ", ex.Message);
+                    logger.LogError(ex, "Message: {Message}", ex.Message);
                 else if (report is IMessage message)
                 {
                     // A null notification becomes a placeholder so the log line is never empty.
@@ -43,16 +43,16 @@ namespace MinoVel.Messages
                     // An exception detail takes precedence over severity and always logs at error
                     // level.
                     if (message.GetDetail() is Exception innerException)
-                        logger.LogError(innerException, "Message: ", notification);
+                        logger.LogError(innerException, "Message: {Message}", notification);
                     else if (message.GetSeverity() == Severity.Error)
-                        logger.LogError("Message: ", notification);
+                        logger.LogError("Message: {Message}", notification);
                     else if (message.GetSeverity() == Severity.Warning)
-                        logger.LogWarning("Message: ", notification);
+                        logger.LogWarning("Message: {Message}", notification);
                     else
-                        logger.LogInformation("Message: ", notification);
+                        logger.LogInformation("Message: {Message}", notification);
                 }
                 else
-                    logger.LogInformation("Message: ", report?.ToString());
+                    logger.LogInformation("Message: {Message}", report?.ToString());
             });
         }
     }

@@ -45,7 +45,7 @@ public class FileRefSource<T> : ISourceFile
         {
             if (!string.IsNullOrWhiteSpace(SourceFile))
             {
-                return new XElement(Xml.pu.bl(), SourceFile);
+                return new XElement(ml.pu.bl(), SourceFile);
             }
 
             return null;

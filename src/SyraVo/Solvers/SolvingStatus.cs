@@ -25,5 +25,13 @@ namespace SyraVo.Solvers
         /// 迭代中
         /// </summary>
         Iterating,
+        /// <summary>
+        /// A step that did not converge, with more steps to come.
+        /// </summary>
+        OutOfIteration,
+        /// <summary>
+        /// The last allowed step did not converge.
+        /// </summary>
+        OutOfRange,
     }
 }

@@ -26,6 +26,21 @@ public class TimeSeriesTests
     }
 
     [Fact]
+    public void GetInterpolatedValueByTime_BeyondTheSamples_ExtrapolatesTheEndSegments()
+    {
+        var sorted = new SortedList<double, double> { [0] = 0, [1] = 10, [2] = 30 };
+        var list = new List<TimeValue> { new(S(0), 0), new(S(1), 10), new(S(2), 30) };
+        var items = new SortedList<double, TimeValue>(list.ToDictionary(e => e.Timecode.TotalSeconds));
+
+        Assert.Equal(-5, sorted.GetInterpolatedValueByTime(-0.5), 12);
+        Assert.Equal(40, sorted.GetInterpolatedValueByTime(2.5), 12);
+        Assert.Equal(-5, items.GetInterpolatedValueByTime(-0.5, (a, b) => a + b, (a, s) => a * s).value, 12);
+        Assert.Equal(40, items.GetInterpolatedValueByTime(2.5, (a, b) => a + b, (a, s) => a * s).value, 12);
+        Assert.Equal(-5, list.GetInterpolatedValueByTime(S(-0.5)), 12);
+        Assert.Equal(40, list.GetInterpolatedValueByTime(S(2.5)), 12);
+    }
+
+    [Fact]
     public void GetInterpolatedAvgValueByTime_Windows_AreTrapezoidAverages()
     {
         // The doc's example: (0, 0) to (3, 3) in windows of 1.

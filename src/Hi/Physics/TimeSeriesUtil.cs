@@ -29,15 +29,17 @@ public static class TimeSeriesUtil
         }
         else if(searchResult == MinoVel.SearchResult.NotExisted)
         {
-            // When t is before the first key, the first sample is used as the lower end.
+            // When t is before the first key, the first sample is used as the lower end and the
+            // ratio is taken against the first segment.
             startIndex = 0;
         }
 
-        if(SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == MinoVel.SearchResult.NotExisted)
+        if(SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex, startIndex + 1) == MinoVel.SearchResult.NotExisted)
         {
             // When t is after the last key, the last sample becomes the upper end, so the ratio is
             // taken against the final segment.
             terminalIndex = timeVsValueContour.Count - 1;
+            startIndex = terminalIndex - 1;
         }
 
         var ratio = MathUtil.GetInterpolationRatio(timeVsValueContour.Keys[startIndex], timeVsValueContour.Keys[terminalIndex], t);
@@ -63,9 +65,10 @@ public static class TimeSeriesUtil
             startIndex = 0;
         }
 
-        if (SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex) == MinoVel.SearchResult.NotExisted)
+        if (SortedListUtil.GetCeilListIndex(timeVsValueContour, t, out int terminalIndex, startIndex + 1) == MinoVel.SearchResult.NotExisted)
         {
             terminalIndex = timeVsValueContour.Count - 1;
+            startIndex = terminalIndex - 1;
         }
 
         var ratio = MathUtil.GetInterpolationRatio(timeVsValueContour.Keys[startIndex], timeVsValueContour.Keys[terminalIndex], t);
@@ -90,6 +93,11 @@ public static class TimeSeriesUtil
         if (ListUtil.GetCeilIndex(timeVsValueContour, t, (e, time) => e.Timecode.CompareTo(time), out int terminalIndex) == MinoVel.SearchResult.NotExisted)
         {
             terminalIndex = timeVsValueContour.Count - 1;
+            startIndex = terminalIndex - 1;
+        }
+        else if (terminalIndex == startIndex)
+        {
+            terminalIndex++;
         }
 
         var ratio = MathUtil.GetInterpolationRatio(timeVsValueContour[startIndex].Timecode, timeVsValueContour[terminalIndex].Timecode, t);

@@ -57,7 +57,7 @@ public static class EnumerableUtil
                 {
                     yield return item;
                 }
-                if (dis >= resolution)
+                else if (dis >= resolution)
                 {
                     // Example: distance 2.5 with resolution 1 gives step 2.5, so two unit steps
                     // are emitted before the item.

@@ -236,9 +236,9 @@ namespace MinoVel.Collections
                 var mid = (begin + end) / 2;
                 if (lastMid == mid)
                 {
-                    // Reaching the last index on convergence means every item is below the key, so
+                    // end still at count on convergence means no item compared above the key, so
                     // there is no ceil.
-                    if (mid == count - 1)
+                    if (end == count)
                     {
                         index = -1;
                         return SearchResult.NotExisted;

@@ -137,6 +137,15 @@ public class CollectionTests
     }
 
     [Fact]
+    public void GetIntensiveItems_FillsEachWideGapAtTheResolution()
+    {
+        // 0 to 5 gets 2 and 4 before 5; 6 is close enough; 6 to 10 ends on a whole step, so 10
+        // comes once.
+        double[] items = [0, 5, 6, 10];
+        Assert.Equal([0, 2, 4, 5, 6, 8, 10], items.GetIntensiveItems(2, Math.Abs));
+    }
+
+    [Fact]
     public void GetIntensiveItems_RefusesABadResolutionAndKeepsCloseItems()
     {
         double[] items = [0, 0.5, double.NaN, 1];

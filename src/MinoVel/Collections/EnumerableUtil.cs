@@ -59,24 +59,18 @@ public static class EnumerableUtil
                 }
                 else if (dis >= resolution)
                 {
-                    // Example: distance 2.5 with resolution 1 gives step 2.5, so two unit steps
-                    // are emitted before the item.
+                    // Example: distance 5 with resolution 2 gives step 2.5, so the points at
+                    // distances 2 and 4 are emitted before the item.
                     double step = dis / resolution;
                     // Division by dis yields a direction of length one under keyFunc.
                     var unitDelta = delta / dis;
                     double d_t = 1.0;
                     for (int i = 1; (int)Math.Truncate(step) >= i; ++i, d_t += 1.0)
                     {
-                        // Each two-item recursive call emits lastItem followed by the stepped
-                        // point, so lastItem appears once per step.
-                        foreach (var v in _GetIntensiveItems(new TItem[] { lastItem, unitDelta * d_t + lastItem }
-                            , resolution
-                            , keyFunc))
-                        {
-                            yield return v;
-                        }
+                        yield return unitDelta * (d_t * resolution) + lastItem;
                     }
-                    if (step > resolution)
+                    // A whole step count has already emitted the item as its last point.
+                    if (step > Math.Truncate(step))
                     {
                         yield return item;
                     }

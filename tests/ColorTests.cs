@@ -63,6 +63,8 @@ public class ColorTests
         Near(ColorUtil.HslToRgb(0.25, 1, 0.5), ColorUtil.GetDiscreteRgbByBoundary(0, 0.25, 0.5));
         Near(ColorUtil.HslToRgb(0.375, 1, 0.5), ColorUtil.GetDiscreteRgbByBoundary(1, 0.25, 0.5));
         Near(Red, ColorUtil.GetDiscreteRgbByBoundary(1, 0.9, 0.1));
+        // The whole circle, its end at the top of the range, halves it too.
+        Near(ColorUtil.HslToRgb(0.5, 1, 0.5), ColorUtil.GetDiscreteRgbByBoundary(1));
         Near(new vec3d_t(1, 1, 0), ColorUtil.GetDiscreteRGBWithoutPurpleAndRed(0));
         Near(ColorUtil.HslToRgb(5 / 12.0, 1, 0.5), ColorUtil.GetDiscreteRGBWithoutPurpleAndRed(1));
     }

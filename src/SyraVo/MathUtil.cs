@@ -39,10 +39,12 @@ public static class MathUtil
     public static double ToRad(double deg) => deg * Math.PI / 180;
 
     /// <summary>
-    /// Brings v into [min, max) by whole periods of (max - min).
+    /// Brings v into [min, max] by whole periods of (max - min): a value already inside, max
+    /// included, stays as it is, and one outside lands in [min, max).
     /// </summary>
     public static double Cycle(double v, double min, double max)
     {
+        if (v >= min && v <= max) return v;
         var period = max - min;
         return v - Math.Floor((v - min) / period) * period;
     }

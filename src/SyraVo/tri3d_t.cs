@@ -59,15 +59,14 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 	}
 
 	/// <summary>
-	/// Cross product length of two edges equals twice the triangle's area; e.g. corners (0,0,0),
-	/// (1,0,0), (0,1,0) give 1, not 0.5.
+	/// Half the cross product length of two edges; e.g. corners (0,0,0), (1,0,0), (0,1,0) give 0.5.
 	/// </summary>
 	public readonly double Area {
 		get {
 			var v01 = p1 - p0;
 			var v12 = p2 - p1;
 			var cross = v01.GetCross( v12 );
-			double result = cross.Length;
+			double result = cross.Length / 2;
 			return result;
 		}
 	}

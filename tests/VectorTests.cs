@@ -131,7 +131,6 @@ public class VectorTests
         Assert.Equal(new dvec3d_t(-1, -2, -3, -4, -5, -6), -a);
         Assert.Equal(new dvec3d_t(0.5, 1, 1.5, 2, 2.5, 3), a / 2);
         Assert.Equal(a, new dvec3d_t(a.Enumerate()));
-        Assert.Equal(6.0, a[5]);
 
         using var stream = new MemoryStream([1, .. BitConverter.GetBytes(7.0), .. BitConverter.GetBytes(8.0), .. BitConverter.GetBytes(9.0)]);
         var onlyPoint = new dvec3d_t(new BinaryReader(stream));

@@ -38,6 +38,15 @@ public class TriangleTests
         Assert.Null(negative);
         Assert.Equal(8.0, Assert.Single(positive!).Area, 12);
 
+        // A corner on the cut between the two sides belongs to both parts.
+        tri.GetTriSplition([1, 0, -1], out positive, out negative);
+        Assert.Equal(4.0, Assert.Single(positive!).Area, 12);
+        Assert.Equal(4.0, Assert.Single(negative!).Area, 12);
+        Assert.Contains(B, negative![0].Apexes);
+        tri.GetTriSplition([0, 1, -1], out positive, out negative);
+        Assert.Equal(new[] { B, new vec3d_t(2, 2, 0), A }, Assert.Single(positive!).Apexes);
+        Assert.Equal(new[] { new vec3d_t(2, 2, 0), C, A }, Assert.Single(negative!).Apexes);
+
         // Weights 2 and -1 put the crossing two thirds of the way along the edge.
         tri.GetTriSplition([2, -1, -1], out positive, out negative);
         var corner = Assert.Single(positive!);

@@ -181,96 +181,45 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 	/// </summary>
 	public readonly void
 		GetTriSplition( double[] pointWeights, out tri3d_t[]? positiveTris, out tri3d_t[]? negativeTris ) {
-		var vec0_listFlag0 = new List<vec3d_t>( 3 );
 		var list_flag1 = new List<vec3d_t>( 4 );
 		var list_flagMinus1 = new List<vec3d_t>( 4 );
 
-		int latestFlag = 0;
-		// Walks each edge start to end; every step adds the edge's end corner, plus the zero
-		// crossing when the sign flips, so each polygon stays in the triangle's winding order.
+		// Walks each edge start to end; every step adds the zero crossing when the sign flips,
+		// then the edge's end corner to its side, or to both when its weight is zero since it lies
+		// on the cut, so each polygon stays in the triangle's winding order.
 		for (int startApexIndex = 0; startApexIndex < 3; startApexIndex++) {
 			var weight0 = pointWeights[ startApexIndex ];
 			var weight1 = pointWeights[ ( startApexIndex + 1 ) % 3 ];
 
 			var p0 = this[ startApexIndex ];
 			var p1 = this[ ( startApexIndex + 1 ) % 3 ];
-			if (weight0 > 0) {
-				if (weight1 >= 0) {
-					list_flag1.Add( p1 );
-					latestFlag = 1;
-				} else {
-					// Crossing point on the edge where the weight interpolates to zero; e.g.
-					// weights 2 and -1 put it two thirds of the way from p0 to p1. It goes into
-					// both polygons so they share the cut.
-					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
-					list_flag1.Add( junction );
-
-					list_flagMinus1.Add( junction );
-					list_flagMinus1.Add( p1 );
-
-					latestFlag = -1;
-				}
-			} else if (weight0 < 0) {
-				if (weight1 <= 0) {
-					list_flagMinus1.Add( p1 );
-					latestFlag = -1;
-				} else {
-					var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
-					list_flagMinus1.Add( junction );
-
-					list_flag1.Add( junction );
-					list_flag1.Add( p1 );
-
-					latestFlag = 1;
-				}
-			} else {
-				if (latestFlag == 1) {
-					if (weight1 >= 0) {
-						list_flag1.Add( p1 );
-					} else {
-						list_flagMinus1.Add( p1 );
-						latestFlag = -1;
-					}
-				} else if (latestFlag == -1) {
-					if (weight1 <= 0) {
-						list_flagMinus1.Add( p1 );
-					} else {
-						list_flag1.Add( p1 );
-						latestFlag = 1;
-					}
-				} else {
-					// Corners met before any non-zero weight are held apart and later put in front
-					// of whichever side was seen last, which keeps the polygon order continuous
-					// around the loop.
-					vec0_listFlag0.Add( p1 );
-				}
+			if (( weight0 > 0 && weight1 < 0 ) || ( weight0 < 0 && weight1 > 0 )) {
+				// Crossing point on the edge where the weight interpolates to zero; e.g.
+				// weights 2 and -1 put it two thirds of the way from p0 to p1. It goes into
+				// both polygons so they share the cut.
+				var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
+				list_flag1.Add( junction );
+				list_flagMinus1.Add( junction );
+			}
+			if (weight1 >= 0) {
+				list_flag1.Add( p1 );
+			}
+			if (weight1 <= 0) {
+				list_flagMinus1.Add( p1 );
 			}
 		}
 
 		// All weights zero means no side can be decided.
-		if (latestFlag == 0) {
+		if (pointWeights[ 0 ] == 0 && pointWeights[ 1 ] == 0 && pointWeights[ 2 ] == 0) {
 			positiveTris = null;
 			negativeTris = null;
 			return;
 		}
 
-		if (latestFlag == 1) {
-			var n = this.GetNormal();
-			positiveTris = Tri3dUtil.GenTrisByFan( vec0_listFlag0.Concat( list_flag1 ), n ).ToArray();
-			if (list_flagMinus1.Count != 0) {
-				negativeTris = Tri3dUtil.GenTrisByFan( list_flagMinus1, n ).ToArray();
-			} else {
-				negativeTris = null;
-			}
-		} else {
-			var n = this.GetNormal();
-			negativeTris = Tri3dUtil.GenTrisByFan( vec0_listFlag0.Concat( list_flagMinus1 ), n ).ToArray();
-			if (list_flag1.Count != 0) {
-				positiveTris = Tri3dUtil.GenTrisByFan( list_flag1, n ).ToArray();
-			} else {
-				positiveTris = null;
-			}
-		}
+		// A side with fewer than three points has no area part.
+		var n = this.GetNormal();
+		positiveTris = list_flag1.Count >= 3 ? Tri3dUtil.GenTrisByFan( list_flag1, n ).ToArray() : null;
+		negativeTris = list_flagMinus1.Count >= 3 ? Tri3dUtil.GenTrisByFan( list_flagMinus1, n ).ToArray() : null;
 	}
 
 

@@ -146,6 +146,15 @@ public class CollectionTests
     }
 
     [Fact]
+    public void GetIntensiveItems_StepCountRoundedAboveAWholeNumber_GivesTheItemOnce()
+    {
+        // 0.3 / 0.1 is just above 3 in floating point.
+        double[] items = [0.1, 0.4];
+        Assert.Equal([0.1, 0.2, 0.3, 0.4], items.GetIntensiveItems(0.1, Math.Abs).Select(e => Math.Round(e, 12)));
+        Assert.Equal([0, 2, 4, 5, 5.5, 7.5, 9], new double[] { 0, 5, 5.5, 9 }.GetIntensiveItems(2, Math.Abs));
+    }
+
+    [Fact]
     public void GetIntensiveItems_RefusesABadResolutionAndKeepsCloseItems()
     {
         double[] items = [0, 0.5, double.NaN, 1];

@@ -70,6 +70,19 @@ public class MatrixAndBoxTests
     }
 
     [Fact]
+    public void Box3d_IsometricView_ShowsTheThreeAxesAtEqualLengths()
+    {
+        var box = new box3d_t(0, 0, 0, 10, 4, 2);
+        var view = box.IsometricView;
+        var lengths = new[] { vec3d_t.UnitX, vec3d_t.UnitY, vec3d_t.UnitZ }
+            .Select(axis => axis.GetMulWithoutTrans(view))
+            .Select(p => Math.Sqrt(p.x * p.x + p.z * p.z))
+            .ToArray();
+        Assert.Equal(lengths[0], lengths[1], 12);
+        Assert.Equal(lengths[0], lengths[2], 12);
+    }
+
+    [Fact]
     public void Box3d_BuildingExpandingAndOverlap()
     {
         Assert.True(new box3d_t(Array.Empty<IExpandToBox3d>()).IsReversedPoleBox);

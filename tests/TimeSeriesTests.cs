@@ -99,6 +99,22 @@ public class TimeSeriesTests
         AssertVec(new(3, 0), samples.FourierTransformSingleton(2 * Math.PI, funcs)[1]);
     }
 
+    [Fact]
+    public void FourierTransformSeries_SpanPastWholeBasePeriods_IntegratesTheWholePeriodsOnly()
+    {
+        // 3 + 2cos(2πt) on [0, 2.5] s with a 1 s base: only [0, 2] s enters the integrals.
+        var times = Enumerable.Range(0, 251).Select(i => i / 100.0).ToList();
+        var values = times.Select(t => new TimeValue(S(t), 3 + 2 * Math.Cos(2 * Math.PI * t))).ToList();
+        var samples = times.Select(t => new Sample(S(t), 3 + 2 * Math.Cos(2 * Math.PI * t), 0)).ToList();
+
+        var series = values.FourierTransformSeries(S(1), S(0.5));
+        AssertVec(new(3, 0), series[0]);
+        Assert.Equal(2, series[1].x, 2);
+        var multi = samples.FourierTransformSeries(S(1), S(0.5), [s => s.A]);
+        AssertVec(new(3, 0), multi[0][0]);
+        Assert.Equal(2, multi[1][0].x, 2);
+    }
+
     private static void AssertVec(vec2d_t expected, vec2d_t actual)
     {
         Assert.Equal(expected.x, actual.x, 4);

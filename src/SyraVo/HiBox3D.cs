@@ -234,13 +234,14 @@ public struct box3d_t(vec3d_t min, vec3d_t max) : IExpandToBox3d, IEquatable<box
     }
 
     /// <summary>
-    /// Rotates 45° about z and then about 54.7° about x, the usual isometric tilt. It scales by the
+    /// Rotates 45° about z and then atan(1/√2) (about 35.26°) about x, the isometric tilt from this
+    /// front view, so the x, y and z axes show at equal lengths. It scales by the
     /// diagonal instead of the longest side so that the rotated box still fits within 2 units.
     /// </summary>
     public readonly mat4d_t IsometricView {
         get {
             mat4d_t r = new(new vec3d_t(0, 0, 1), MathUtil.ToRad(45));
-            r *= new mat4d_t(new vec3d_t(1, 0, 0), MathUtil.ToRad(54.7));
+            r *= new mat4d_t(new vec3d_t(1, 0, 0), Math.Atan(1 / Math.Sqrt(2)));
             var dim = DiagonalLength;
             var translate = new mat4d_t(-Center);
             return translate.GetScaleMat(2 / dim) * r;

@@ -529,10 +529,11 @@ public static class TimeSeriesUtil
         var unitK = 2*Math.PI/basePeriod.TotalSeconds;
 
         // The period is cut down to a whole number of base periods, so each kw = n*2pi/base
-        // completes whole cycles; the integrals still run over every sample, so with a 2.5s span
-        // and a 1s base, T is 2s while the samples cover 2.5s.
+        // completes whole cycles; the integrals run over the samples up to that end only, so with
+        // a 2.5s span and a 1s base, T is 2s and the samples after 2s are left out.
         var fullPeriodInBase = Math.Floor(fullPeriod / basePeriod) * basePeriod;
         var approxEndTimecode = startTimecode.Add(fullPeriodInBase);
+        fittedTimeValueList = fittedTimeValueList.TakeWhile(e => e.Timecode <= approxEndTimecode).ToList();
 
         var fittedCoefficients = Enumerable.Range(0, fitValueCount).Select(_ => vec2d_t.Zero).ToList();
 
@@ -593,6 +594,7 @@ public static class TimeSeriesUtil
 
         var fullPeriodInBase = Math.Floor(fullPeriod / basePeriod) * basePeriod;
         var approxEndTimecode = startTimecode.Add(fullPeriodInBase);
+        fittedTimeValueList = fittedTimeValueList.TakeWhile(e => e.Timecode <= approxEndTimecode).ToList();
 
         var fittedCoefficients = Enumerable.Range(0, fitValueCount).Select(_ => Enumerable.Range(0, valueCount).Select(_ => vec2d_t.Zero).ToArray()).ToList();
 

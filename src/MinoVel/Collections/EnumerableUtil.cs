@@ -59,21 +59,15 @@ public static class EnumerableUtil
                 }
                 else if (dis >= resolution)
                 {
-                    // Example: distance 5 with resolution 2 gives step 2.5, so the points at
-                    // distances 2 and 4 are emitted before the item.
-                    double step = dis / resolution;
+                    // Example: distance 5 with resolution 2 emits the points at distances 2 and 4
+                    // before the item; only points short of the item are emitted, so it comes once.
                     // Division by dis yields a direction of length one under keyFunc.
                     var unitDelta = delta / dis;
-                    double d_t = 1.0;
-                    for (int i = 1; (int)Math.Truncate(step) >= i; ++i, d_t += 1.0)
+                    for (double d_t = 1.0; d_t * resolution < dis; d_t += 1.0)
                     {
                         yield return unitDelta * (d_t * resolution) + lastItem;
                     }
-                    // A whole step count has already emitted the item as its last point.
-                    if (step > Math.Truncate(step))
-                    {
-                        yield return item;
-                    }
+                    yield return item;
                 }
                 else
                 {

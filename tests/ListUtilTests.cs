@@ -50,6 +50,16 @@ public class ListUtilTests
         Assert.Equal([5.0], one.GetListByKeyBoundary(x => x, 3.0, false, 8.0, true));
     }
 
+    [Fact]
+    public void FloorAndCeil_OfCharKeys_FollowTheSignOfTheirRawDifference()
+    {
+        List<char> letters = ['a', 'e', 'i', 'm'];
+        Assert.Equal(SearchResult.FoundFloor, letters.GetFloorIndex('g', x => x, out var floor));
+        Assert.Equal(SearchResult.FoundCeil, letters.GetCeilIndex('g', x => x, out var ceil));
+        Assert.Equal(SearchResult.FoundFloor, letters.GetFloorIndexBySeek('g', x => x, out var seek, 0));
+        Assert.Equal((1, 2, 1), (floor, ceil, seek));
+    }
+
     [Theory]
     [InlineData(15, SearchResult.FoundCeil, 2)]   // a tie goes to the ceil
     [InlineData(14, SearchResult.FoundFloor, 1)]

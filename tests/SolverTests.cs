@@ -38,6 +38,9 @@ public class SolverTests
             BinarySolverUtil.CenterSplitionSolve(Cube, range, 1.5, 3, 1e-3, any, 30),
             BinarySolverUtil.CenterSplitionSolve(Cube, range, new vec2d_t(0.5, Cube(0.5)), 3, 1e-3, any, 30),
             BinarySolverUtil.CenterSplitionSolveWithY1(Cube, 0, 0, 2, 8, 3, 1e-3, any, 30),
+            // A falling function: 6 - x^3 is 3 at the same x.
+            BinarySolverUtil.CenterSplitionSolve(x => 6 - Cube(x), range, 3, 1e-3, any, 30),
+            BinarySolverUtil.CenterSplitionSolve(x => 6 - Cube(x), range, 1.0, 3, 1e-3, any, 30),
         };
         foreach (var run in runs)
             AssertSolvedLast(run.ToList(), 3);

@@ -89,6 +89,16 @@ public class SortedListUtilTests
     }
 
     [Fact]
+    public void FloorAndCeil_OfCharKeys_FollowTheSignOfTheirRawDifference()
+    {
+        var letters = new SortedList<char, int> { ['a'] = 0, ['e'] = 1, ['i'] = 2, ['m'] = 3 };
+        Assert.Equal(SearchResult.FoundFloor, letters.GetFloorListIndex('g', out var floor));
+        Assert.Equal(SearchResult.FoundCeil, letters.GetCeilListIndex('g', out var ceil));
+        Assert.Equal(SearchResult.FoundCeil, letters.GetCeilListIndexBySeek('g', out var seek, 0));
+        Assert.Equal((1, 2, 2), (floor, ceil, seek));
+    }
+
+    [Fact]
     public void ByKeyBoundary_CollectsTheEntriesOfTheIndexRange()
     {
         var list = List();

@@ -49,7 +49,7 @@ public static class PlyUtil
             sw.WriteLine(@"end_header");
         }
 
-        using (var bw = new BinaryWriter(fs))
+        using (var bw = new BinaryWriter(fs, new UTF8Encoding(false), leaveOpen: true))
         {
             for (int t = 0; t < triCount; t++)
             {

@@ -20,6 +20,8 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 
 	private int taskCount;
 
+	private int workingCount;
+
 	private bool disposed;
 
 	public int MaxWorkingTaskNum { get; }
@@ -108,6 +110,7 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 	/// </summary>
 	private void WorkingProc()
 	{
+		Interlocked.Increment(ref workingCount);
 		starting?.Invoke();
 		while (!cts.IsCancellationRequested)
 		{
@@ -124,12 +127,17 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 			{
 			}
 			// Also reached after cancellation, so waiters are released when the scheduler shuts
-			// down.
-			if (taskCount == 0)
+			// down. The lock keeps a QueueTask from resetting the event between the check and the
+			// set.
+			lock (mres)
 			{
-				mres.Set();
+				if (taskCount == 0)
+				{
+					mres.Set();
+				}
 			}
 		}
+		Interlocked.Decrement(ref workingCount);
 		ending?.Invoke();
 	}
 
@@ -144,8 +152,11 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 	/// </summary>
 	protected override void QueueTask(Task task)
 	{
-		mres.Reset();
-		Interlocked.Increment(ref taskCount);
+		lock (mres)
+		{
+			mres.Reset();
+			Interlocked.Increment(ref taskCount);
+		}
 		bc.Add(task);
 	}
 
@@ -172,6 +183,9 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 			if (disposing)
 			{
 				cts.Cancel();
+				// Workers still in their loop use the token, the queue and the event, so they are
+				// let out before these are disposed.
+				SpinWait.SpinUntil(() => Volatile.Read(ref workingCount) == 0);
 				cts.Dispose();
 				bc.Dispose();
 				mres.Dispose();

@@ -111,7 +111,7 @@ public static class TimeSeriesUtil
                                                                 Func<Data, Data, Data> addingFunc, 
                                                                 Func<Data, double, Data> scalingFunc)
     {
-        var enumerator = sortedTimeToValue.GetEnumerator();
+        using var enumerator = sortedTimeToValue.GetEnumerator();
         if(!enumerator.MoveNext())
         {
             yield break;
@@ -212,7 +212,7 @@ public static class TimeSeriesUtil
                                                             this IEnumerable<KeyValuePair<double, double>> sortedTimeToValue,
                                                             double timeInterval)
     {
-        var enumerator = sortedTimeToValue.GetEnumerator();
+        using var enumerator = sortedTimeToValue.GetEnumerator();
         if(!enumerator.MoveNext())
         {
             yield break;

@@ -172,15 +172,14 @@ namespace MinoVel.Collections
                     return SearchResult.FoundFloor;
                 }
 
-                switch (comparingFunc(sortedItems[mid], key))
+                switch (Math.Sign(comparingFunc(sortedItems[mid], key)))
                 {
                     case 0:
                         index = mid;
                         return SearchResult.CriticalFound;
 
-                    // The comparer result is matched as exactly -1, 0 or 1; a comparer returning
-                    // other magnitudes (such as a raw difference) falls through the switch without
-                    // moving begin or end, so lastMid repeats and the loop ends as if converged.
+                    // The comparer result is matched by its sign, so a comparer returning a raw
+                    // difference moves begin or end as well.
                     case -1:
                         begin = mid;
                         break;
@@ -251,7 +250,7 @@ namespace MinoVel.Collections
                     return SearchResult.FoundCeil;
                 }
 
-                switch (comparingFunc(sortedItems[mid], key))
+                switch (Math.Sign(comparingFunc(sortedItems[mid], key)))
                 {
                     case 0:
                         index = mid;
@@ -296,7 +295,7 @@ namespace MinoVel.Collections
             floorIndex = -1;
             for (int c = otherAry.Count, i = startIndex; i < c; i++)
             {
-                switch (getKeyFunc(otherAry[i]).CompareTo(key))
+                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
                 {
                     case 0:
                         floorIndex = i;
@@ -321,7 +320,7 @@ namespace MinoVel.Collections
             // returned.
             for (var i = startIndex; i > -1; i--)
             {
-                switch (getKeyFunc(otherAry[i]).CompareTo(key))
+                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
                 {
                     case 0:
                         floorIndex = i;
@@ -345,7 +344,7 @@ namespace MinoVel.Collections
         /// </summary>
         private static SearchResult FreeSeek<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int floorIndex, int startIndex) where a : IComparable<a>
         {
-            switch (getKeyFunc(otherAry[startIndex]).CompareTo(key))
+            switch (Math.Sign(getKeyFunc(otherAry[startIndex]).CompareTo(key)))
             {
                 case 0:
                     floorIndex = startIndex;
@@ -448,7 +447,7 @@ namespace MinoVel.Collections
         {
             for (int c = otherAry.Count, i = startIndex; i < c; i++)
             {
-                switch (getKeyFunc(otherAry[i]).CompareTo(key))
+                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
                 {
                     case 0:
                         ceilIndex = i;
@@ -475,7 +474,7 @@ namespace MinoVel.Collections
             ceilIndex = -1;
             for (int i = startIndex; i > -1; i--)
             {
-                switch (getKeyFunc(otherAry[i]).CompareTo(key))
+                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
                 {
                     case 0:
                         ceilIndex = i;
@@ -495,7 +494,7 @@ namespace MinoVel.Collections
 
         private static SearchResult FreeSeekForCeil<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int ceilIndex, int startIndex) where a : IComparable<a>
         {
-            switch (getKeyFunc(otherAry[startIndex]).CompareTo(key))
+            switch (Math.Sign(getKeyFunc(otherAry[startIndex]).CompareTo(key)))
             {
                 case 0:
                     ceilIndex = startIndex;

@@ -139,9 +139,9 @@ public static class SortedListUtil
     static SearchResult SeekFloorFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
-        // The switch matches CompareTo against exactly -1, 0 and 1; a comparer returning other
-        // magnitudes reaches the default and throws ApplicationException.
-        switch (src.Keys[seekingStartListIndex].CompareTo(key))
+        // The switch matches the sign of CompareTo, so keys such as char or short, whose CompareTo
+        // returns a raw difference, take the same branches.
+        switch (Math.Sign(src.Keys[seekingStartListIndex].CompareTo(key)))
         {
             case 0:
                 findingCornerTime = seekingStartListIndex;
@@ -193,7 +193,7 @@ public static class SortedListUtil
         {
             bool isBreak = false;
 
-            switch (src.Keys[i].CompareTo(key))
+            switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 case 0:
                     findingCornerTime = i;
@@ -227,7 +227,7 @@ public static class SortedListUtil
         // result.
         for (int i = seekingStartListIndex; i > -1; i--)
         {
-            switch (src.Keys[i].CompareTo(key))
+            switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 // This break leaves only the switch, so the loop goes on to the next lower index.
                 case 1:
@@ -389,7 +389,7 @@ public static class SortedListUtil
         // Keys below the target are skipped; the first key at or above it is returned.
         for (int i = seekingStartListIndex; i < c; i++)
         {
-            switch (src.Keys[i].CompareTo(key))
+            switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 case -1:
                     break;
@@ -423,7 +423,7 @@ public static class SortedListUtil
         {
             bool isBreak = false;
 
-            switch (src.Keys[i].CompareTo(key))
+            switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 case 0:
                     findingCornerTime = i;
@@ -451,7 +451,7 @@ public static class SortedListUtil
     static SearchResult SeekCeilFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
-        switch (src.Keys[seekingStartListIndex].CompareTo(key))
+        switch (Math.Sign(src.Keys[seekingStartListIndex].CompareTo(key)))
         {
             case 0:
                 findingCornerTime = seekingStartListIndex;
@@ -591,7 +591,7 @@ public static class SortedListUtil
                 }
             }
 
-            switch (src.Keys[gc].CompareTo(key))
+            switch (Math.Sign(src.Keys[gc].CompareTo(key)))
             {
                 case 0:
                     resultListIndex = gc;
@@ -657,7 +657,7 @@ public static class SortedListUtil
                 }
             }
 
-            switch (src.Keys[gc].CompareTo(key))
+            switch (Math.Sign(src.Keys[gc].CompareTo(key)))
             {
                 case 0:
                     resultListIndex = gc;

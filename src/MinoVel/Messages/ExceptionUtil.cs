@@ -25,9 +25,9 @@ namespace MinoVel.Messages
                 if (t.Exception == null)
                     return;
 
-                // Only the first inner exception is tested, so a TSilent mixed with other failures
-                // can still be suppressed.
-                if (t.Exception.InnerException is TSilent)
+                // Silenced only when every inner exception is a TSilent, so other failures mixed in
+                // still reach the handler.
+                if (t.Exception.InnerExceptions.All(e => e is TSilent))
                     return;
 
                 onException(t.Exception);

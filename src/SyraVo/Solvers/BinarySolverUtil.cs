@@ -142,16 +142,16 @@ public static class BinarySolverUtil
         // Both ends are evaluated here even if the caller already knows their values.
         double yMin = func(xBoundary.Min), yMax = func(xBoundary.Max);
         double xLeft, xRight, yLeft, yRight;
-        // The sign of (y0 - yMin)(yMax - yMin)(yTarget - y0) picks the half that should hold the
-        // target if func is monotone. Example: yMin=0, yMax=10, y0=4, yTarget=7 gives 4*10*3 > 0,
-        // so the search runs on [x0, Max].
-        switch (Math.Sign((x0y0.y - yMin) * (yMax - yMin) * (yTarget - x0y0.y)))
+        // The sign of (x0 - Min)(yMax - yMin)(yTarget - y0) picks the half that should hold the
+        // target if func is monotone, rising or falling. Example: Min=0, x0=1, yMin=0, yMax=10,
+        // y0=4, yTarget=7 gives 1*10*3 > 0, so the search runs on [x0, Max].
+        switch (Math.Sign((x0y0.x - xBoundary.Min) * (yMax - yMin) * (yTarget - x0y0.y)))
         {
             case -1:
                 (xLeft, yLeft) = (xBoundary.Min, yMin);
                 (xRight, yRight) = (x0y0.x, x0y0.y);
                 break;
-            // A zero product means y0 equals yMin, the ends are equal, or y0 already equals the
+            // A zero product means x0 is at Min, the ends are equal, or y0 already equals the
             // target. In that case the search falls back to the whole boundary.
             case 0: default:
                 (xLeft, yLeft) = (xBoundary.Min, yMin);
@@ -227,8 +227,9 @@ public static class BinarySolverUtil
             // Eq (2f)
             yield return new BinarySolvingEntry(times != maxIteration - 1 ? SolvingStatus.OutOfIteration : SolvingStatus.OutOfRange, times, x5Result, y5Result, deltaXResult, x5, y5, delta);
 
-            // Eq (2c)
-            if (y5 < yTarget)
+            // Eq (2c): the midpoint replaces the end whose y lies on its side of the target,
+            // whether func rises or falls.
+            if ((y5 < yTarget) == (y0 <= y1))
                 x0 = x5;
             else
                 x1 = x5;

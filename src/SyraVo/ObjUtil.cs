@@ -28,7 +28,7 @@ public static class ObjUtil
         // x/y/z. Leftover numbers short of a full triangle are ignored.
         int triCount = rgbTrisNativeArray.Length / 15;
 
-        CultureInfo nfi = CultureInfo.InvariantCulture;
+        CultureInfo culture = CultureInfo.InvariantCulture;
 
         // Line endings are forced to LF, so the output is the same on every platform.
         w.NewLine = "\n";
@@ -57,25 +57,25 @@ public static class ObjUtil
                 // The invariant culture keeps '.' as the decimal separator. The custom pattern
                 // writes plain digits with no exponent and drops trailing zeros, so 1.5f becomes
                 // "1.5".
-                w.Write(x.ToString("0.#############################", nfi));
+                w.Write(x.ToString("0.#############################", culture));
                 w.Write(' ');
-                w.Write(y.ToString("0.#############################", nfi));
+                w.Write(y.ToString("0.#############################", culture));
                 w.Write(' ');
-                w.Write(z.ToString("0.#############################", nfi));
+                w.Write(z.ToString("0.#############################", culture));
                 w.Write(' ');
-                w.Write(cr.ToString("0.#############################", nfi));
+                w.Write(cr.ToString("0.#############################", culture));
                 w.Write(' ');
-                w.Write(cg.ToString("0.#############################", nfi));
+                w.Write(cg.ToString("0.#############################", culture));
                 w.Write(' ');
-                w.WriteLine(cb.ToString("0.#############################", nfi));
+                w.WriteLine(cb.ToString("0.#############################", culture));
             }
 
             w.Write(@"vn ");
-            w.Write(nx.ToString("0.#############################", nfi));
+            w.Write(nx.ToString("0.#############################", culture));
             w.Write(' ');
-            w.Write(ny.ToString("0.#############################", nfi));
+            w.Write(ny.ToString("0.#############################", culture));
             w.Write(' ');
-            w.WriteLine(nz.ToString("0.#############################", nfi));
+            w.WriteLine(nz.ToString("0.#############################", culture));
 
             // Negative indices count back from the latest entries. -3..-1 are the three "v" lines
             // just written, and //-1 is the "vn" just written. The vertices and normal must

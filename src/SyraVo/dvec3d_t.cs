@@ -98,9 +98,9 @@ public struct dvec3d_t :
 	public dvec3d_t(BinaryReader reader)
 	{
 		// The leading flag byte says which vectors follow; a missing one becomes NaN.
-		A a = (A)reader.ReadByte();
-		Point = a.HasFlag(A.Point) ? new(reader) : vec3d_t.NaN;
-		Normal = a.HasFlag(A.Normal) ? new(reader) : vec3d_t.NaN;
+		PartFlags flags = (PartFlags)reader.ReadByte();
+		Point = flags.HasFlag(PartFlags.Point) ? new(reader) : vec3d_t.NaN;
+		Normal = flags.HasFlag(PartFlags.Normal) ? new(reader) : vec3d_t.NaN;
 	}
 
 	public static dvec3d_t ReadBin(BinaryReader reader) => new(reader);
@@ -108,7 +108,7 @@ public struct dvec3d_t :
 	public readonly void WriteBin(BinaryWriter writer)
 	{
 		// Always writes both flags, so ReadBin reads back both vectors.
-		writer.Write((byte)(A.Point | A.Normal));
+		writer.Write((byte)(PartFlags.Point | PartFlags.Normal));
 		Point.WriteBin(writer);
 		Normal.WriteBin(writer);
 	}
@@ -231,7 +231,7 @@ public struct dvec3d_t :
 	public static dvec3d_t Zero => new(vec3d_t.Zero, vec3d_t.Zero);
 	public static dvec3d_t GenZero() => new(vec3d_t.Zero, vec3d_t.Zero);
 
-	private enum A : byte
+	private enum PartFlags : byte
 	{
 		Point = 1,
 		Normal = 2,

@@ -181,8 +181,8 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 	/// </summary>
 	public readonly void
 		GetTriSplition( double[] pointWeights, out tri3d_t[]? positiveTris, out tri3d_t[]? negativeTris ) {
-		var list_flag1 = new List<vec3d_t>( 4 );
-		var list_flagMinus1 = new List<vec3d_t>( 4 );
+		var positivePoints = new List<vec3d_t>( 4 );
+		var negativePoints = new List<vec3d_t>( 4 );
 
 		// Walks each edge start to end; every step adds the zero crossing when the sign flips,
 		// then the edge's end corner to its side, or to both when its weight is zero since it lies
@@ -198,14 +198,14 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 				// weights 2 and -1 put it two thirds of the way from p0 to p1. It goes into
 				// both polygons so they share the cut.
 				var junction = vec3d_t.Interpolate( p0, p1, MathUtil.GetInterpolationRatio( weight0, weight1, 0d ) );
-				list_flag1.Add( junction );
-				list_flagMinus1.Add( junction );
+				positivePoints.Add( junction );
+				negativePoints.Add( junction );
 			}
 			if (weight1 >= 0) {
-				list_flag1.Add( p1 );
+				positivePoints.Add( p1 );
 			}
 			if (weight1 <= 0) {
-				list_flagMinus1.Add( p1 );
+				negativePoints.Add( p1 );
 			}
 		}
 
@@ -218,8 +218,8 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 
 		// A side with fewer than three points has no area part.
 		var n = this.GetNormal();
-		positiveTris = list_flag1.Count >= 3 ? Tri3dUtil.GenTrisByFan( list_flag1, n ).ToArray() : null;
-		negativeTris = list_flagMinus1.Count >= 3 ? Tri3dUtil.GenTrisByFan( list_flagMinus1, n ).ToArray() : null;
+		positiveTris = positivePoints.Count >= 3 ? Tri3dUtil.GenTrisByFan( positivePoints, n ).ToArray() : null;
+		negativeTris = negativePoints.Count >= 3 ? Tri3dUtil.GenTrisByFan( negativePoints, n ).ToArray() : null;
 	}
 
 
@@ -376,15 +376,14 @@ public struct tri3d_t : ITri3d, IFlat3d, IExpandToBox3d, IEquatable<tri3d_t>, IW
 
 				// Builds two in-plane axes perpendicular to the plane normal; the fallback axis
 				// avoids a near-zero cross product when the normal is almost along X.
-				var xAxis = normalVec;
-				var yAxis = new vec3d_t( 1, 0, 0 );
-				if (Math.Abs( xAxis.Dot( yAxis ) ) > 0.9) {
-					yAxis = new vec3d_t( 0, 1, 0 );
+				var referenceAxis = new vec3d_t( 1, 0, 0 );
+				if (Math.Abs( normalVec.Dot( referenceAxis ) ) > 0.9) {
+					referenceAxis = new vec3d_t( 0, 1, 0 );
 				}
 
-				var uAxis = xAxis.GetCross( yAxis );
+				var uAxis = normalVec.GetCross( referenceAxis );
 				uAxis = uAxis.GetNormalized();
-				var vAxis = uAxis.GetCross( xAxis );
+				var vAxis = uAxis.GetCross( normalVec );
 				vAxis = vAxis.GetNormalized();
 				
 				// 角度でソートして凸包を構築

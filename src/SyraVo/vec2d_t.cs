@@ -86,13 +86,13 @@ public partial struct vec2d_t :
 	/// </code>
 	/// </summary>
 	public vec2d_t( string src ) {
-		var point1 = src.IndexOf( '(' );
-		var point2 = src.IndexOf( ',', point1 + 1 );
-		this.x = XmlConvert.ToDouble( src.Substring( point1 + 1, point2 - point1 - 1 ) );
+		var start = src.IndexOf( '(' );
+		var end = src.IndexOf( ',', start + 1 );
+		this.x = XmlConvert.ToDouble( src.Substring( start + 1, end - start - 1 ) );
 
-		point1 = point2;
-		point2 = src.IndexOf( ')', point1 + 1 );
-		this.y = XmlConvert.ToDouble( src.Substring( point1 + 1, point2 - point1 - 1 ) );
+		start = end;
+		end = src.IndexOf( ')', start + 1 );
+		this.y = XmlConvert.ToDouble( src.Substring( start + 1, end - start - 1 ) );
 	}
 
 	#endregion
@@ -133,8 +133,8 @@ public partial struct vec2d_t :
 
 	public static vec2d_t ParseByCsv( string csvText ) {
 		// Only the first two fields are read; extra fields are ignored and fewer than two throw.
-		var points = csvText.Split( "," );
-		return new vec2d_t( XmlConvert.ToDouble( points[ 0 ] ), XmlConvert.ToDouble( points[ 1 ] ) );
+		var fields = csvText.Split( "," );
+		return new vec2d_t( XmlConvert.ToDouble( fields[ 0 ] ), XmlConvert.ToDouble( fields[ 1 ] ) );
 	}
 
 	public readonly string GetCsvText( string format ) {
@@ -374,11 +374,9 @@ public partial struct vec2d_t {
 
 	// 内積コサイン**2 余弦
 	public readonly double GetCosSquareWith( vec2d_t src ) {
-		var src0 = this;
-		var src1 = src;
-		var dot = src0.Dot( src1 );
+		var dot = Dot( src );
 		// Squares the dot product so the sign is lost: parallel and opposite vectors both give 1.
-		var cosSquare = dot * dot / ( src0.LengthSquare * src1.LengthSquare );
+		var cosSquare = dot * dot / ( LengthSquare * src.LengthSquare );
 
 		return cosSquare;
 	}

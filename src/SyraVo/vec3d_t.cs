@@ -268,10 +268,8 @@ namespace SyraVo
         /// </summary>
         public readonly double GetCosSquareWith(vec3d_t src)
         {
-            var a = this;
-            var b = src;
-            var dot = a.Dot(b);
-            return dot * dot / (a.LengthSquare * b.LengthSquare);
+            var dot = Dot(src);
+            return dot * dot / (LengthSquare * src.LengthSquare);
         }
         /// <summary>
         /// A zero vector yields NaN components because 1/0 is infinity and 0×infinity is NaN.
@@ -325,8 +323,7 @@ namespace SyraVo
             // component along n is ignored. The sign of v against n×this picks the half-turn,
             // giving a range of 0 to 2π. Example: with n=UnitZ, this=UnitX and v=-UnitY the result
             // is 3π/2.
-            var p0v1 = this;
-            var np0 = n.GetCross(p0v1);
+            var np0 = n.GetCross(this);
             var cross = n.GetCross(v);
             var rad = np0.GetRadian(cross);
             if (v.Dot(np0) < 0.0) return (Math.PI * 2.0 - rad);

@@ -182,19 +182,19 @@ public static class BinarySolverUtil
     public static IEnumerable<BinarySolvingEntry> CenterSplitionSolveWithY1(Func<double, double> func, double x0, double y0, double x1, double y1, double yTarget, double convergenceLimit, Func<double, bool> isYAcceptableFunc, int maxIteration = 12)
     {
         // Step 1
-        double deltaX0 = Math.Abs(y0 - yTarget), deltaX1 = Math.Abs(y1 - yTarget);
+        double deltaY0 = Math.Abs(y0 - yTarget), deltaY1 = Math.Abs(y1 - yTarget);
         bool isAcceptableX0 = isYAcceptableFunc(y0), isAcceptableX1 = isYAcceptableFunc(y1);
         // When both ends agree on acceptability, the end closer to the target wins, and a tie goes
         // to x1. Otherwise the acceptable end wins.
-        bool isAcceptableCurrent = isAcceptableX0 == isAcceptableX1 ? deltaX0 < deltaX1 : isAcceptableX0;
-        double deltaXResult, x5Result, y5Result;
-        if (isAcceptableCurrent)
-            (deltaXResult, x5Result, y5Result) = (deltaX0, x0, y0);
+        bool isX0Better = isAcceptableX0 == isAcceptableX1 ? deltaY0 < deltaY1 : isAcceptableX0;
+        double resultDelta, resultX, resultY;
+        if (isX0Better)
+            (resultDelta, resultX, resultY) = (deltaY0, x0, y0);
         else
-            (deltaXResult, x5Result, y5Result) = (deltaX1, x1, y1);
+            (resultDelta, resultX, resultY) = (deltaY1, x1, y1);
         // Acceptability of the chosen start decides which replacement rule applies on the first
         // step.
-        bool isAcceptableResult = isYAcceptableFunc(y5Result);
+        bool isAcceptableResult = isYAcceptableFunc(resultY);
 
         // Step 2
         for (int times = 0; times < maxIteration; times++)
@@ -207,25 +207,25 @@ public static class BinarySolverUtil
             double delta = y5 - yTarget;
 
             // Eq (2e) & (2f)
-            bool isAcceptableCurrent1 = isYAcceptableFunc(y5);
-            bool isDeltaXAppearingBetterToFinal = deltaXResult > Math.Abs(delta);
+            bool isAcceptableX5 = isYAcceptableFunc(y5);
+            bool isCloserThanResult = resultDelta > Math.Abs(delta);
             // While the best result is acceptable, a new point must be both acceptable and closer
             // to replace it. While it is not, either condition is enough, so an acceptable point
             // can displace a closer unacceptable one.
-            if (isAcceptableResult ? isAcceptableCurrent1 & isDeltaXAppearingBetterToFinal : isAcceptableCurrent1 | isDeltaXAppearingBetterToFinal)
-                (deltaXResult, x5Result, y5Result, isAcceptableResult) = (Math.Abs(delta), x5, y5, isAcceptableCurrent1);
+            if (isAcceptableResult ? isAcceptableX5 & isCloserThanResult : isAcceptableX5 | isCloserThanResult)
+                (resultDelta, resultX, resultY, isAcceptableResult) = (Math.Abs(delta), x5, y5, isAcceptableX5);
 
             // Eq (2e)
-            if (deltaXResult <= convergenceLimit & isAcceptableCurrent1)
+            if (resultDelta <= convergenceLimit & isAcceptableX5)
             {
                 // Solved needs the current midpoint to be acceptable, not only the best result.
                 // The result fields may come from an earlier step than x5.
-                yield return new BinarySolvingEntry(SolvingStatus.Solved, times, x5Result, y5Result, deltaXResult, x5, y5, delta);
+                yield return new BinarySolvingEntry(SolvingStatus.Solved, times, resultX, resultY, resultDelta, x5, y5, delta);
                 yield break;
             }
 
             // Eq (2f)
-            yield return new BinarySolvingEntry(times != maxIteration - 1 ? SolvingStatus.OutOfIteration : SolvingStatus.OutOfRange, times, x5Result, y5Result, deltaXResult, x5, y5, delta);
+            yield return new BinarySolvingEntry(times != maxIteration - 1 ? SolvingStatus.OutOfIteration : SolvingStatus.OutOfRange, times, resultX, resultY, resultDelta, x5, y5, delta);
 
             // Eq (2c): the midpoint replaces the end whose y lies on its side of the target,
             // whether func rises or falls.

@@ -81,24 +81,24 @@ public class NumericalSolver
     /// </summary>
     public double[] ErrorFunc(double[] paras, double[] targets)
     {
-        double[] array = new double[TargetNum];
+        double[] errors = new double[TargetNum];
         Paras = paras;
         double[] responses = Responses;
         for (int i = 0; i < TargetNum; i++)
         {
-            array[i] = responses[i] - targets[i];
+            errors[i] = responses[i] - targets[i];
         }
-        return array;
+        return errors;
     }
 
     /// <summary>
     /// Every parameter is perturbed by the same step, PartialInterval.
     /// </summary>
-    private double[,] GetJacobian(double[] d)
+    private double[,] GetJacobian(double[] paras)
     {
-        double[] array = new double[d.Length];
-        Array.Fill(array, PartialInterval);
-        return SolverUtil.GetJacobMat(Evaluate, d, array, TargetNum);
+        double[] steps = new double[paras.Length];
+        Array.Fill(steps, PartialInterval);
+        return SolverUtil.GetJacobMat(Evaluate, paras, steps, TargetNum);
     }
 
     /// <summary>
@@ -109,27 +109,27 @@ public class NumericalSolver
     {
         minBias = double.PositiveInfinity;
         jacob = null;
-        double[] array = new double[ParaNum];
-        Array.Copy(paras, array, ParaNum);
+        double[] bestParas = new double[ParaNum];
+        Array.Copy(paras, bestParas, ParaNum);
         for (int i = 0; i < IterationLimit; i++)
         {
-            double[] array2 = ErrorFunc(paras, targets);
+            double[] errors = ErrorFunc(paras, targets);
             // Deviation is the L1 norm, e.g. errors 0.3 and -0.2 give 0.5.
-            double num2 = 0.0;
+            double bias = 0.0;
             for (int j = 0; j < TargetNum; j++)
             {
-                num2 += Math.Abs(array2[j]);
+                bias += Math.Abs(errors[j]);
             }
-            if (num2 < Tolerance)
+            if (bias < Tolerance)
             {
-                minBias = num2;
+                minBias = bias;
                 return SolvingStatus.Solved;
             }
             // Strictly smaller only, so on ties the earliest parameters are kept.
-            if (minBias > num2)
+            if (minBias > bias)
             {
-                minBias = num2;
-                Array.Copy(paras, array, ParaNum);
+                minBias = bias;
+                Array.Copy(paras, bestParas, ParaNum);
             }
             jacob = GetJacobian(paras);
             try
@@ -144,7 +144,7 @@ public class NumericalSolver
                     {
                         // Newton update p -= J⁻¹·e, with e being the errors measured before this
                         // step.
-                        paras[k] -= approxInv[k, l] * array2[l];
+                        paras[k] -= approxInv[k, l] * errors[l];
                     }
                 }
             }
@@ -157,14 +157,14 @@ public class NumericalSolver
             }
         }
         // Restores the lowest-deviation parameters before reporting over-iteration.
-        Array.Copy(array, paras, ParaNum);
+        Array.Copy(bestParas, paras, ParaNum);
         Paras = paras;
         return SolvingStatus.OverIteration;
     }
 
-    private double[] Evaluate(double[] d)
+    private double[] Evaluate(double[] paras)
     {
-        Paras = d;
+        Paras = paras;
         return Responses;
     }
 }

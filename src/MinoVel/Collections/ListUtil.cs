@@ -289,13 +289,13 @@ namespace MinoVel.Collections
         }
 
         //找到key的floor
-        private static SearchResult ForwardSeek<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int floorIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult ForwardSeek<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int floorIndex, int startIndex) where TKey : IComparable<TKey>
         {
             var result = SearchResult.NotExisted;
             floorIndex = -1;
-            for (int c = otherAry.Count, i = startIndex; i < c; i++)
+            for (int c = sortedItems.Count, i = startIndex; i < c; i++)
             {
-                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
+                switch (Math.Sign(getKeyFunc(sortedItems[i]).CompareTo(key)))
                 {
                     case 0:
                         floorIndex = i;
@@ -313,14 +313,14 @@ namespace MinoVel.Collections
             return result;
         }
 
-        private static SearchResult BackwardSeek<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int floorIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult BackwardSeek<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int floorIndex, int startIndex) where TKey : IComparable<TKey>
         {
             // Steps downward from startIndex, skipping items above the key, and returns the first
             // one that is not above. When startIndex is -1 the loop does not run and NotExisted is
             // returned.
             for (var i = startIndex; i > -1; i--)
             {
-                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
+                switch (Math.Sign(getKeyFunc(sortedItems[i]).CompareTo(key)))
                 {
                     case 0:
                         floorIndex = i;
@@ -342,16 +342,16 @@ namespace MinoVel.Collections
         /// Decides direction from the item at startIndex: below the key means the floor is at or
         /// after it, above the key means the floor lies before it.
         /// </summary>
-        private static SearchResult FreeSeek<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int floorIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult FreeSeek<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int floorIndex, int startIndex) where TKey : IComparable<TKey>
         {
-            switch (Math.Sign(getKeyFunc(otherAry[startIndex]).CompareTo(key)))
+            switch (Math.Sign(getKeyFunc(sortedItems[startIndex]).CompareTo(key)))
             {
                 case 0:
                     floorIndex = startIndex;
                     return SearchResult.CriticalFound;
 
                 case -1:
-                    switch (ForwardSeek(otherAry, key, getKeyFunc, out floorIndex, startIndex + 1))
+                    switch (ForwardSeek(sortedItems, key, getKeyFunc, out floorIndex, startIndex + 1))
                     {
                         // Nothing forward was a floor candidate, either because the next item is
                         // already above the key or startIndex was last, so startIndex itself is
@@ -372,7 +372,7 @@ namespace MinoVel.Collections
                     }
 
                 case 1:
-                    return BackwardSeek(otherAry, key, getKeyFunc, out floorIndex, startIndex - 1);
+                    return BackwardSeek(sortedItems, key, getKeyFunc, out floorIndex, startIndex - 1);
 
                 default:
                     throw new ApplicationException();
@@ -443,11 +443,11 @@ namespace MinoVel.Collections
         }
 
         //找到key的ceil
-        private static SearchResult ForwardSeekForCeil<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int ceilIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult ForwardSeekForCeil<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int ceilIndex, int startIndex) where TKey : IComparable<TKey>
         {
-            for (int c = otherAry.Count, i = startIndex; i < c; i++)
+            for (int c = sortedItems.Count, i = startIndex; i < c; i++)
             {
-                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
+                switch (Math.Sign(getKeyFunc(sortedItems[i]).CompareTo(key)))
                 {
                     case 0:
                         ceilIndex = i;
@@ -466,7 +466,7 @@ namespace MinoVel.Collections
             return SearchResult.NotExisted;
         }
 
-        private static SearchResult BackwardSeekForCeil<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int ceilIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult BackwardSeekForCeil<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int ceilIndex, int startIndex) where TKey : IComparable<TKey>
         {
             // Steps downward while keys stay above the key, keeping the lowest such index, and
             // stops at the first key below it.
@@ -474,7 +474,7 @@ namespace MinoVel.Collections
             ceilIndex = -1;
             for (int i = startIndex; i > -1; i--)
             {
-                switch (Math.Sign(getKeyFunc(otherAry[i]).CompareTo(key)))
+                switch (Math.Sign(getKeyFunc(sortedItems[i]).CompareTo(key)))
                 {
                     case 0:
                         ceilIndex = i;
@@ -492,16 +492,16 @@ namespace MinoVel.Collections
             return result;
         }
 
-        private static SearchResult FreeSeekForCeil<A, a>(this IList<A> otherAry, a key, Func<A, a> getKeyFunc, out int ceilIndex, int startIndex) where a : IComparable<a>
+        private static SearchResult FreeSeekForCeil<TKey, Item>(this IList<Item> sortedItems, TKey key, Func<Item, TKey> getKeyFunc, out int ceilIndex, int startIndex) where TKey : IComparable<TKey>
         {
-            switch (Math.Sign(getKeyFunc(otherAry[startIndex]).CompareTo(key)))
+            switch (Math.Sign(getKeyFunc(sortedItems[startIndex]).CompareTo(key)))
             {
                 case 0:
                     ceilIndex = startIndex;
                     return SearchResult.CriticalFound;
 
                 case 1:
-                    switch (BackwardSeekForCeil(otherAry, key, getKeyFunc, out ceilIndex, startIndex - 1))
+                    switch (BackwardSeekForCeil(sortedItems, key, getKeyFunc, out ceilIndex, startIndex - 1))
                     {
                         // Nothing earlier was above the key, so startIndex is the first item above
                         // it and is the ceil.
@@ -521,7 +521,7 @@ namespace MinoVel.Collections
                     }
 
                 case -1:
-                    return ForwardSeekForCeil(otherAry, key, getKeyFunc, out ceilIndex, startIndex + 1);
+                    return ForwardSeekForCeil(sortedItems, key, getKeyFunc, out ceilIndex, startIndex + 1);
 
                 default:
                     throw new ApplicationException();

@@ -44,13 +44,11 @@ public static class SortedListUtil
     /// <exception cref="ArgumentOutOfRangeException"></exception>
     public static SearchResult GetNearestKey<V>(this SortedList<double, V> src, double key, out double resultKey, int beginIndex = 0, int endIndex = -1)
     {
-        double resKey;
         SearchResult res = src.GetNearestIndex(key, out int resultIndex, beginIndex, endIndex);
 
         // NaN marks the missing key because double has no null; callers should test the returned
         // SearchResult instead of comparing the key to NaN.
-        resKey = res == SearchResult.NotExisted ? double.NaN : src.Keys[resultIndex];
-        resultKey = resKey;
+        resultKey = res == SearchResult.NotExisted ? double.NaN : src.Keys[resultIndex];
         return res;
     }
 
@@ -78,9 +76,9 @@ public static class SortedListUtil
     /// <exception cref="InvalidProgramException"></exception>
     public static SearchResult GetNearestIndex<V>(this SortedList<double, V> src, double key, out int resultIndex, int beginIndex = 0, int endIndex = -1)
     {
-        // EndIndex is the resolved exclusive end; the unresolved endIndex is passed on below so
+        // resolvedEndIndex is the exclusive end; the unresolved endIndex is passed on below so
         // GetFloorListIndex resolves -1 by itself.
-        int EndIndex = endIndex == -1 ? src.Count : endIndex;
+        int resolvedEndIndex = endIndex == -1 ? src.Count : endIndex;
 
         SearchResult searchResult = src.GetFloorListIndex(key, out int floorListIndex, beginIndex, endIndex);
 
@@ -94,7 +92,7 @@ public static class SortedListUtil
             case SearchResult.FoundFloor:
 
                 //配列の最後の要素であればそこを足切りとして採用
-                if (floorListIndex == EndIndex - 1)
+                if (floorListIndex == resolvedEndIndex - 1)
                 {
                     resultIndex = floorListIndex;
                     return SearchResult.FoundFloor;
@@ -116,7 +114,7 @@ public static class SortedListUtil
             case SearchResult.NotExisted:
 
                 //キーが範囲の全要素より小さい
-                if (EndIndex > beginIndex)
+                if (resolvedEndIndex > beginIndex)
                 {
                     //最初にマッチする。
                     resultIndex = beginIndex;
@@ -136,7 +134,7 @@ public static class SortedListUtil
     /// <summary>
     /// 開始点から前後どちらにも探索する Floor 探索
     /// </summary>
-    static SearchResult SeekFloorFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekFloorFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         // The switch matches the sign of CompareTo, so keys such as char or short, whose CompareTo
@@ -144,17 +142,17 @@ public static class SortedListUtil
         switch (Math.Sign(src.Keys[seekingStartListIndex].CompareTo(key)))
         {
             case 0:
-                findingCornerTime = seekingStartListIndex;
+                resultListIndex = seekingStartListIndex;
                 return SearchResult.CriticalFound;
 
             case -1:
                 // The start key is below the target, so a later key may be a closer floor; the
                 // forward seek stops at the first key above the target.
-                switch (SeekFloorForward<TKey, V>(src, key, out findingCornerTime, seekingStartListIndex + 1))
+                switch (SeekFloorForward<TKey, V>(src, key, out resultListIndex, seekingStartListIndex + 1))
                 {
                     case SearchResult.NotExisted:
                         // Nothing closer lies ahead, so the start index itself is the floor.
-                        findingCornerTime = seekingStartListIndex;
+                        resultListIndex = seekingStartListIndex;
                         return SearchResult.FoundFloor;
 
                     case SearchResult.CriticalFound:
@@ -170,7 +168,7 @@ public static class SortedListUtil
             case 1:
                 // The start key is above the target, so the floor can only lie behind it; starting
                 // at -1 yields NotExisted.
-                return SeekFloorBackward<TKey, V>(src, key, out findingCornerTime, seekingStartListIndex - 1);
+                return SeekFloorBackward<TKey, V>(src, key, out resultListIndex, seekingStartListIndex - 1);
 
             default:
                 throw new ApplicationException();
@@ -180,11 +178,11 @@ public static class SortedListUtil
     /// <summary>
     /// FoundFloorとCriticalFoundの順方向探索
     /// </summary>
-    static SearchResult SeekFloorForward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekFloorForward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         SearchResult res = SearchResult.NotExisted;
-        findingCornerTime = -1;
+        resultListIndex = -1;
 
         int c = src.Count;
         // In this loop break only leaves the switch; the isBreak flag is what ends the loop at the
@@ -196,13 +194,13 @@ public static class SortedListUtil
             switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 case 0:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.CriticalFound;
 
                 // The index is overwritten on each smaller key, so the last one before the stop is
                 // the floor.
                 case -1:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     res = SearchResult.FoundFloor;
                     break;
 
@@ -220,7 +218,7 @@ public static class SortedListUtil
     /// <summary>
     /// FoundFloor, CriticalFound, NotExisted の逆方向探索
     /// </summary>
-    static SearchResult SeekFloorBackward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekFloorBackward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         // Keys above the target are skipped; the first key at or below it, going backward, is the
@@ -234,16 +232,16 @@ public static class SortedListUtil
                     break;
 
                 case 0:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.CriticalFound;
 
                 case -1:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.FoundFloor;
             }
         }
 
-        findingCornerTime = -1;
+        resultListIndex = -1;
         return SearchResult.NotExisted;
     }
 
@@ -381,7 +379,7 @@ public static class SortedListUtil
     /// <summary>
     /// FoundCeil, CriticalFound, NotExisted の順方向探索
     /// </summary>
-    static SearchResult SeekCeilForward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekCeilForward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         int c = src.Count;
@@ -395,27 +393,27 @@ public static class SortedListUtil
                     break;
 
                 case 0:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.CriticalFound;
 
                 case 1:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.FoundCeil;
             }
         }
 
-        findingCornerTime = -1;
+        resultListIndex = -1;
         return SearchResult.NotExisted;
     }
 
     /// <summary>
     /// FoundCeil と CriticalFound の逆方向探索
     /// </summary>
-    static SearchResult SeekCeilBackward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekCeilBackward<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         SearchResult res = SearchResult.NotExisted;
-        findingCornerTime = -1;
+        resultListIndex = -1;
 
         // Mirror of the forward floor seek: the index is overwritten on each larger key, and the
         // loop stops at the first key below the target.
@@ -426,11 +424,11 @@ public static class SortedListUtil
             switch (Math.Sign(src.Keys[i].CompareTo(key)))
             {
                 case 0:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     return SearchResult.CriticalFound;
 
                 case 1:
-                    findingCornerTime = i;
+                    resultListIndex = i;
                     res = SearchResult.FoundCeil;
                     break;
 
@@ -448,21 +446,21 @@ public static class SortedListUtil
     /// <summary>
     /// FoundCeil, CriticalFound, NotExisted の探索
     /// </summary>
-    static SearchResult SeekCeilFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int findingCornerTime, int seekingStartListIndex)
+    static SearchResult SeekCeilFree<TKey, V>(this SortedList<TKey, V> src, TKey key, out int resultListIndex, int seekingStartListIndex)
         where TKey : IComparable<TKey>
     {
         switch (Math.Sign(src.Keys[seekingStartListIndex].CompareTo(key)))
         {
             case 0:
-                findingCornerTime = seekingStartListIndex;
+                resultListIndex = seekingStartListIndex;
                 return SearchResult.CriticalFound;
 
             case 1:
                 // The start key is above the target, so an earlier key may be a closer ceiling.
-                switch (src.SeekCeilBackward(key, out findingCornerTime, seekingStartListIndex - 1))
+                switch (src.SeekCeilBackward(key, out resultListIndex, seekingStartListIndex - 1))
                 {
                     case SearchResult.NotExisted:
-                        findingCornerTime = seekingStartListIndex;
+                        resultListIndex = seekingStartListIndex;
                         return SearchResult.FoundCeil;
 
                     case SearchResult.CriticalFound:
@@ -477,7 +475,7 @@ public static class SortedListUtil
 
             case -1:
                 // The start key is below the target, so the ceiling can only lie ahead of it.
-                return src.SeekCeilForward(key, out findingCornerTime, seekingStartListIndex + 1);
+                return src.SeekCeilForward(key, out resultListIndex, seekingStartListIndex + 1);
 
             default:
                 throw new ApplicationException();
@@ -630,9 +628,8 @@ public static class SortedListUtil
         }
 
         int prGC = -1;
-        // Despite the name, this flag records that a key above the target was seen, meaning a
-        // ceiling exists.
-        SearchResult MayFloorIs = SearchResult.NotExisted;
+        // Records that a key above the target was seen, meaning a ceiling exists.
+        SearchResult MayCeilIs = SearchResult.NotExisted;
         int MayFloorIndex = -1;
 
         while (true)
@@ -643,7 +640,7 @@ public static class SortedListUtil
             // above the target.
             if ((MayFloorIndex == gc) || (prGC == gc))
             {
-                if (MayFloorIs == SearchResult.FoundCeil)
+                if (MayCeilIs == SearchResult.FoundCeil)
                 {
                     // endListIndex was only ever set to a probed gc whose key was above the
                     // target, so it is a valid ceiling index.
@@ -670,7 +667,7 @@ public static class SortedListUtil
 
                 case 1:
                     endListIndex = gc;
-                    MayFloorIs = SearchResult.FoundCeil;
+                    MayCeilIs = SearchResult.FoundCeil;
                     break;
             }
 

@@ -46,22 +46,22 @@ public class MessageKit : IMessageKit
         {
             while (true)
             {
-                var func = onAdding;
-                var func2 = (Func<object, object>)Delegate.Combine(func, value);
+                var current = onAdding;
+                var combined = (Func<object, object>)Delegate.Combine(current, value);
                 // Retry until no other thread replaced the handler chain between the read and the
                 // swap, so concurrent subscriptions are never lost.
-                if (Interlocked.CompareExchange(ref onAdding, func2, func) == func) break;
+                if (Interlocked.CompareExchange(ref onAdding, combined, current) == current) break;
             }
         }
         remove
         {
             while (true)
             {
-                var func = onAdding;
-                var func2 = (Func<object, object>)Delegate.Remove(func, value);
+                var current = onAdding;
+                var remaining = (Func<object, object>)Delegate.Remove(current, value);
                 // Same compare-and-swap loop; removing a handler that was never added leaves the
                 // chain unchanged and still exits.
-                if (Interlocked.CompareExchange(ref onAdding, func2, func) == func) break;
+                if (Interlocked.CompareExchange(ref onAdding, remaining, current) == current) break;
             }
         }
     }

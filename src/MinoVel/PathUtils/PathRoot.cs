@@ -27,7 +27,7 @@ public sealed class PathRoot
         }
         // Only device prefixes are caught here; an ordinary "\\server\share" path does not match,
         // because its third character is neither '.' nor '?'.
-        if (IsUnc(directory))
+        if (IsDevicePath(directory))
         {
             throw new ArgumentException(Lang.uncNotSupported + directory + Lang.notSupportedDevicePath,
                 nameof(directory));
@@ -62,18 +62,18 @@ public sealed class PathRoot
     /// <summary>
     /// 判定为设备命名空间前缀：在 Windows 上 <c>\\.\</c> 与 <c>\\?\</c> 一律拒绝。
     /// </summary>
-    /// <param name="d">待判定的目录字符串。</param>
+    /// <param name="directory">待判定的目录字符串。</param>
     /// <returns>是设备命名空间前缀则为 <c>true</c>。</returns>
-    internal static bool IsUnc(string d)
+    internal static bool IsDevicePath(string directory)
     {
         // This check runs only on Windows, and either slash kind matches in each separator
         // position.
         return OperatingSystem.IsWindows()
-               && d.Length >= 4
-               && d[0] is '/' or '\\'
-               && d[1] is '/' or '\\'
-               && d[2] is '.' or '?'
-               && d[3] is '/' or '\\';
+               && directory.Length >= 4
+               && directory[0] is '/' or '\\'
+               && directory[1] is '/' or '\\'
+               && directory[2] is '.' or '?'
+               && directory[3] is '/' or '\\';
     }
 
     /// <summary>

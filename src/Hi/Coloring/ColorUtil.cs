@@ -201,28 +201,28 @@ public static class ColorUtil
         {
             // The total arc length is 190 + 30 = 220 degrees, so each of the 1024 steps is about
             // 0.215 degrees.
-            var l=ArcSegments.Sum(p => p.End - p.Start);
+            var totalArcLength=ArcSegments.Sum(p => p.End - p.Start);
 
             /* CumulativeDegreesに累積度数をセット */
             for (var i = 0; i <= Resolution; i++)
             {
-                CumulativeDegrees[i] = Cheap(i / (double)Resolution * l);
+                CumulativeDegrees[i] = ArcLengthToDegrees(i / (double)Resolution * totalArcLength);
             }
 
             /* CumulativeDistancesに累積距離をセット */
-            var step = l / Resolution;
-            var prev = FromHsl(CumulativeDegrees[0]);
+            var step = totalArcLength / Resolution;
+            var prev = FromHueDegrees(CumulativeDegrees[0]);
             for (var i = 0; i < Resolution; i++)
             {
-                var next=FromHsl(CumulativeDegrees[i+1]);
+                var next=FromHueDegrees(CumulativeDegrees[i+1]);
                 // Across the jump from 220 to 270 degrees the degree gap is far above 1.5 steps.
                 // No distance is added there, so the gap between arcs takes up no share of the
                 // distance scale.
                 var isDisjoint = CumulativeDegrees[i + 1] - CumulativeDegrees[i] > step * 1.5; // 間隔がステップ幅の1.5倍を超えるならセグメント間の不連続点
-                var dr = next.L - prev.L;
+                var dL = next.L - prev.L;
                 var da = next.a - prev.a;
                 var db = next.b - prev.b;
-                CumulativeDistances[i + 1] = CumulativeDistances[i] + (isDisjoint ? 0 : Math.Sqrt(dr * dr + da * da + db * db));
+                CumulativeDistances[i + 1] = CumulativeDistances[i] + (isDisjoint ? 0 : Math.Sqrt(dL * dL + da * da + db * db));
                 prev = next;
             }
         }
@@ -232,7 +232,7 @@ public static class ColorUtil
         /// 200 exceeds the 190-degree first arc, so it becomes 270 + 10 = 280. Lengths beyond the
         /// total clamp to the last arc end.
         /// </summary>
-        static double Cheap(double u)
+        static double ArcLengthToDegrees(double u)
         {
             foreach (var (start, end) in ArcSegments)
             {
@@ -243,9 +243,9 @@ public static class ColorUtil
         }
 
         // 色相度数 -> OKLab(L,a,b)
-        static (double L, double a, double b) FromHsl(double u)
+        static (double L, double a, double b) FromHueDegrees(double degrees)
         {
-            return FromRgb(HslToRgb(u / 360, 1, 0.5));
+            return FromRgb(HslToRgb(degrees / 360, 1, 0.5));
         }
 
         // sRGBのチャンネル値を線形化する
@@ -326,9 +326,9 @@ public static class ColorUtil
 
         /* 累積距離から線形補間で色相度数を求める */
 
-        var uInterpolation = degrees[i] + fracD * (degrees[j] - degrees[i]);
+        var hueDegrees = degrees[i] + fracD * (degrees[j] - degrees[i]);
         // The result is in [0,1) turns and lies only on the allowed arcs.
-        return uInterpolation / 360.0;
+        return hueDegrees / 360.0;
     }
 
     /// <summary>
@@ -350,9 +350,9 @@ public static class ColorUtil
     {
         // Cycle moves hueEnd into [hueBegin, hueBegin+1], so the range may wrap past 1. The result
         // feeds HslToRgb as is.
-        var hueEnd2 = MathUtil.Cycle(hueEnd, hueBegin, hueBegin + 1);
+        var wrappedHueEnd = MathUtil.Cycle(hueEnd, hueBegin, hueBegin + 1);
         return new vec3d_t(HslToRgb((MathUtil.BinaryDividentSequence(seed) *
-                                     (hueEnd2 - hueBegin) + hueBegin)
+                                     (wrappedHueEnd - hueBegin) + hueBegin)
                                     , saturation, light));
     }
 

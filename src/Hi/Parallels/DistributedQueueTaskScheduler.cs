@@ -32,27 +32,27 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 		// and the swap.
 		add
 		{
-			Action action = starting;
-			Action action2;
+			Action current = starting;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Combine(action2, value);
-				action = Interlocked.CompareExchange(ref starting, value2, action2);
+				expected = current;
+				Action combined = (Action)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref starting, combined, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 		remove
 		{
-			Action action = starting;
-			Action action2;
+			Action current = starting;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Remove(action2, value);
-				action = Interlocked.CompareExchange(ref starting, value2, action2);
+				expected = current;
+				Action remaining = (Action)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref starting, remaining, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 	}
 
@@ -60,27 +60,27 @@ public class DistributedQueueTaskScheduler : TaskScheduler, IDisposable
 	{
 		add
 		{
-			Action action = ending;
-			Action action2;
+			Action current = ending;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Combine(action2, value);
-				action = Interlocked.CompareExchange(ref ending, value2, action2);
+				expected = current;
+				Action combined = (Action)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref ending, combined, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 		remove
 		{
-			Action action = ending;
-			Action action2;
+			Action current = ending;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Remove(action2, value);
-				action = Interlocked.CompareExchange(ref ending, value2, action2);
+				expected = current;
+				Action remaining = (Action)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref ending, remaining, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 	}
 

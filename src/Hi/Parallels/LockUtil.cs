@@ -13,21 +13,21 @@ public static class LockUtil
 
     private sealed class MonitorLock : IDisposable
     {
-        object? data;
-        public MonitorLock(object d)
+        object? lockObject;
+        public MonitorLock(object lockObject)
         {
-            data = d;
-            Monitor.Enter(d);
+            this.lockObject = lockObject;
+            Monitor.Enter(lockObject);
         }
 
         public void Dispose()
         {
             // Clearing the reference makes a second Dispose a no-op instead of an unmatched
             // Monitor.Exit.
-            if(data != null)
+            if(lockObject != null)
             {
-                Monitor.Exit(data);
-                data = null;
+                Monitor.Exit(lockObject);
+                lockObject = null;
             }
         }
     }

@@ -17,7 +17,7 @@ public class PriorityBasedTaskScheduler : TaskScheduler
     /// 任务队列
     /// </summary>
     private readonly LinkedList<Task> taskQueue = new LinkedList<Task>();
-    private int TaskRunnings = 0;
+    private int runningTaskCount = 0;
 
     public PriorityBasedTaskScheduler(ThreadPriority threadPriority)
     {
@@ -48,14 +48,14 @@ public class PriorityBasedTaskScheduler : TaskScheduler
         {
             if (taskQueue.Count == 0) return;
             // check also MaxDegreeOfParallelism
-            if (MaxDegreeOfParallelism != 0 && TaskRunnings >= MaxDegreeOfParallelism) return;
+            if (MaxDegreeOfParallelism != 0 && runningTaskCount >= MaxDegreeOfParallelism) return;
 
             // Takes the oldest waiting task, so tasks start in the order they were queued.
             taskToExecute = taskQueue.First!.Value;
             taskQueue.RemoveFirst();
             // Counted under the same lock as the cap check, so two callers cannot both pass the
             // check and exceed MaxDegreeOfParallelism.
-            TaskRunnings++;
+            runningTaskCount++;
 
 
             Thread newThread = new(new ThreadStart(() =>
@@ -69,7 +69,7 @@ public class PriorityBasedTaskScheduler : TaskScheduler
                 {
                     lock (taskQueue)
                     {
-                        TaskRunnings--;
+                        runningTaskCount--;
                     }
                     // Each finished task starts the next waiting one; without this, tasks queued
                     // while the cap was reached would never run.

@@ -8,7 +8,7 @@ public class PriorityTaskScheduler : TaskScheduler
 {
     int m_currentDegreeOfParallelism;
     System.Threading.ThreadPriority m_threadPriority;
-    int m_taskCount;
+    int m_maxDegreeOfParallelism;
     public System.Threading.ThreadPriority ThreadPriority
     {
         get => m_threadPriority;
@@ -19,8 +19,8 @@ public class PriorityTaskScheduler : TaskScheduler
     /// </summary>
     public int MaxDegreeOfParallelism
     {
-        get => m_taskCount;
-        set => m_taskCount = value;
+        get => m_maxDegreeOfParallelism;
+        set => m_maxDegreeOfParallelism = value;
     }
 
     // インスタンスを初期化します。

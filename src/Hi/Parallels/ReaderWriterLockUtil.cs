@@ -16,20 +16,20 @@ public static class ReaderWriterLockUtil
 
     private sealed class ReaderWriterLockERead : IDisposable
     {
-        private ReaderWriterLockSlim obj;
+        private ReaderWriterLockSlim rwLock;
 
-        internal ReaderWriterLockERead(ReaderWriterLockSlim d)
+        internal ReaderWriterLockERead(ReaderWriterLockSlim rwLock)
         {
-            obj = d;
-            d.EnterReadLock();
+            this.rwLock = rwLock;
+            rwLock.EnterReadLock();
         }
 
         public void Dispose()
         {
-            if (obj != null)
+            if (rwLock != null)
             {
-                obj.ExitReadLock();
-                obj = null;
+                rwLock.ExitReadLock();
+                rwLock = null;
             }
         }
     }
@@ -45,20 +45,20 @@ public static class ReaderWriterLockUtil
 
     private sealed class EUpgradeable : IDisposable
     {
-        private ReaderWriterLockSlim obj;
+        private ReaderWriterLockSlim rwLock;
 
-        internal EUpgradeable(ReaderWriterLockSlim d)
+        internal EUpgradeable(ReaderWriterLockSlim rwLock)
         {
-            obj = d;
-            d.EnterUpgradeableReadLock();
+            this.rwLock = rwLock;
+            rwLock.EnterUpgradeableReadLock();
         }
 
         public void Dispose()
         {
-            if (obj != null)
+            if (rwLock != null)
             {
-                obj.ExitUpgradeableReadLock();
-                obj = null;
+                rwLock.ExitUpgradeableReadLock();
+                rwLock = null;
             }
         }
     }
@@ -74,20 +74,20 @@ public static class ReaderWriterLockUtil
 
     private sealed class ReaderWriterLockEWrite : IDisposable
     {
-        private ReaderWriterLockSlim obj;
+        private ReaderWriterLockSlim rwLock;
 
-        public ReaderWriterLockEWrite(ReaderWriterLockSlim d)
+        public ReaderWriterLockEWrite(ReaderWriterLockSlim rwLock)
         {
-            obj = d;
-            d.EnterWriteLock();
+            this.rwLock = rwLock;
+            rwLock.EnterWriteLock();
         }
 
         public void Dispose()
         {
-            if (obj != null)
+            if (rwLock != null)
             {
-                obj.ExitWriteLock();
-                obj = null;
+                rwLock.ExitWriteLock();
+                rwLock = null;
             }
         }
     }

@@ -124,18 +124,18 @@ public static class TimeSeriesUtil
         var tempValues = default(Data);
 
         double timecode;
-        Data interpolatedValue;
+        Data sampleValue;
         while(enumerator.MoveNext())
         {
             timecode = enumerator.Current.Key;
-            interpolatedValue = enumerator.Current.Value;
+            sampleValue = enumerator.Current.Value;
 
             // One step can cross several window ends; each crossing closes a window at the
             // interpolated boundary value, and that value starts the next window.
             while (timecode > terminalTimeKey)
             {
                 var ratio = MathUtil.GetInterpolationRatio(startTimecode, timecode, terminalTimeKey);
-                var terminalValue = MathUtil.Interpolate(lastValue, interpolatedValue, ratio, addingFunc, scalingFunc);
+                var terminalValue = MathUtil.Interpolate(lastValue, sampleValue, ratio, addingFunc, scalingFunc);
                 
                 tempValues = addingFunc(
                                scalingFunc(
@@ -168,12 +168,12 @@ public static class TimeSeriesUtil
                                scalingFunc(
                                  addingFunc( 
                                    lastValue,
-                                   interpolatedValue),
+                                   sampleValue),
                                  (timecode - startTimecode)/2d), // use Trapezoidal Rule
                                tempValues);
 
                 startTimecode = timecode;
-                lastValue = interpolatedValue;
+                lastValue = sampleValue;
             }
             else //case of(timecode == terminalTimeKey)
             {
@@ -181,7 +181,7 @@ public static class TimeSeriesUtil
                                scalingFunc(
                                  addingFunc( 
                                    lastValue,
-                                   interpolatedValue),
+                                   sampleValue),
                                  (timecode - startTimecode)/2d), // use Trapezoidal Rule
                                tempValues);
 
@@ -191,7 +191,7 @@ public static class TimeSeriesUtil
                 
                 startTimecode = terminalTimeKey;
                 t0 = terminalTimeKey;
-                lastValue = interpolatedValue;
+                lastValue = sampleValue;
                 terminalTimeKey += timeInterval;
                 tempValues = default!;
             }
@@ -225,18 +225,18 @@ public static class TimeSeriesUtil
         var tempValues = 0.0;
 
         double timecode;
-        double interpolatedValue;
+        double sampleValue;
         while(enumerator.MoveNext())
         {
             timecode = enumerator.Current.Key;
-            interpolatedValue = enumerator.Current.Value;
+            sampleValue = enumerator.Current.Value;
 
             // With samples (0, 0) and (3, 3) and an interval of 1, this loop yields the averages
             // 0.5 and 1.5 and leaves 2 to 3 as an open window.
             while (timecode > terminalTimeKey)
             {
                 var ratio = MathUtil.GetInterpolationRatio(startTimecode, timecode, terminalTimeKey);
-                var terminalValue = MathUtil.Interpolate(lastValue, interpolatedValue, ratio);
+                var terminalValue = MathUtil.Interpolate(lastValue, sampleValue, ratio);
                 
                 tempValues += (lastValue + terminalValue) * (terminalTimeKey - startTimecode)/2d; // use Trapezoidal Rule
 
@@ -253,14 +253,14 @@ public static class TimeSeriesUtil
 
             if (timecode < terminalTimeKey)
             {
-                tempValues += (lastValue + interpolatedValue) * (timecode - startTimecode)/2d; // use Trapezoidal Rule
+                tempValues += (lastValue + sampleValue) * (timecode - startTimecode)/2d; // use Trapezoidal Rule
 
                 startTimecode = timecode;
-                lastValue = interpolatedValue;
+                lastValue = sampleValue;
             }
             else //case of (timecode == terminalTimeKey)
             {
-                tempValues += (lastValue + interpolatedValue) * (timecode - startTimecode)/2d; // use Trapezoidal Rule
+                tempValues += (lastValue + sampleValue) * (timecode - startTimecode)/2d; // use Trapezoidal Rule
 
                 yield return new(
                       (t0+terminalTimeKey)/2d, // use Trapezoidal Rule
@@ -268,7 +268,7 @@ public static class TimeSeriesUtil
                 
                 startTimecode = terminalTimeKey;
                 t0 = terminalTimeKey;
-                lastValue = interpolatedValue;
+                lastValue = sampleValue;
                 terminalTimeKey += timeInterval;
                 tempValues = 0.0;
             }
@@ -358,7 +358,7 @@ public static class TimeSeriesUtil
         // times.
         var sinkw = 0.0;
 
-        var kwdivXi = 2/tPeriod;
+        var twoDivPeriod = 2/tPeriod;
 
         var iKw = 1/kw;
         var iKwdivk2 = iKw * iKw;
@@ -370,11 +370,8 @@ public static class TimeSeriesUtil
             var preG = preVec.Timecode.TotalSeconds;
             var gf = fVec.Timecode.TotalSeconds;
 
-            var preVecValue = preVec.value;
-            var fVecValue = fVec.value;
-
-            var preF = preVecValue;
-            var ff = fVecValue;
+            var preF = preVec.value;
+            var ff = fVec.value;
 
             var df = ff - preF;
             var dg = gf - preG;
@@ -398,8 +395,8 @@ public static class TimeSeriesUtil
 
         // Scaling by 2/T turns the integrals into the usual a_k and b_k coefficients; kw == 0
         // takes its own branch because 1/kw would be infinite and the mean needs 1/T, not 2/T.
-        coskw *= kwdivXi;
-        sinkw *= kwdivXi;
+        coskw *= twoDivPeriod;
+        sinkw *= twoDivPeriod;
 
         return new(coskw, sinkw);
     }
@@ -441,21 +438,21 @@ public static class TimeSeriesUtil
             return Enumerable.Range(0, valueNum).Select(i => new vec2d_t(zeroK[i]/(tPeriod*2), 0d)).ToArray();
         }
 
-        var preItem2 = fittedTimeValueList[0];
+        var preVec = fittedTimeValueList[0];
         var coskw = new double[valueNum];
         var sinkw = new double[valueNum];
 
-        var kwdivXi = 2/tPeriod;
+        var twoDivPeriod = 2/tPeriod;
 
         var iKw = 1/kw;
         var iKwdivk2 = iKw * iKw;
 
         for(int fi = 1; fi < fittedTimeValueList.Count; fi++)
         {
-            var fItem2 = fittedTimeValueList[fi];
+            var fVec = fittedTimeValueList[fi];
 
-            var preG = preItem2.Timecode.TotalSeconds;
-            var gf = fItem2.Timecode.TotalSeconds;
+            var preG = preVec.Timecode.TotalSeconds;
+            var gf = fVec.Timecode.TotalSeconds;
 
             // The sines and cosines depend only on the timecodes, so they are computed once per
             // segment and shared by every value selector in the inner loop.
@@ -480,11 +477,8 @@ public static class TimeSeriesUtil
             {
                 var getValueFunc = getValueFuncs[i];
 
-                var preVecValue = getValueFunc(preItem2);
-                var fVecValue = getValueFunc(fItem2);
-
-                var preF = preVecValue;
-                var ff = fVecValue;
+                var preF = getValueFunc(preVec);
+                var ff = getValueFunc(fVec);
 
                 var df = ff - preF;
                 var dg = gf - preG;
@@ -501,13 +495,13 @@ public static class TimeSeriesUtil
                           - (-_1divkw_coskwpg * (b + a * preG) + a * iKwdivk2_sinkwpg);                              
             }
 
-            preItem2 = fItem2;
+            preVec = fVec;
         }
 
         for(int i = 0; i < valueNum; i++)
         {
-            coskw[i] *= kwdivXi;
-            sinkw[i] *= kwdivXi;
+            coskw[i] *= twoDivPeriod;
+            sinkw[i] *= twoDivPeriod;
         }
 
         return Enumerable.Range(0, valueNum).Select(i => new vec2d_t(coskw[i], sinkw[i])).ToArray();
@@ -545,7 +539,7 @@ public static class TimeSeriesUtil
 
             // Each worker takes every threadNum-th harmonic starting at its own id, so no two
             // workers write the same list slot and the list size never changes during the loop.
-            void f(int threadId)
+            void FitHarmonics(int threadId)
             {
                 var fitIndex = threadId;
                 while(fitIndex < fitValueCount)
@@ -558,7 +552,7 @@ public static class TimeSeriesUtil
                 }
             }
 
-            Parallel.For(0, threadNum, f);
+            Parallel.For(0, threadNum, FitHarmonics);
         }
         else {
 
@@ -603,7 +597,7 @@ public static class TimeSeriesUtil
 
         if (threadNum > 1) {
 
-            void f(int threadId)
+            void FitHarmonics(int threadId)
             {
                 var fitIndex = threadId;
                 while(fitIndex < fitValueCount)
@@ -616,7 +610,7 @@ public static class TimeSeriesUtil
                 }
             }
 
-            Parallel.For(0, threadNum, f);
+            Parallel.For(0, threadNum, FitHarmonics);
         }
         else {
 

@@ -42,8 +42,8 @@ public sealed class FileDateTimeSection : IFileTimeSection, IMakeXmlSource
         EndDateTime = endDateTime;
     }
 
-    public FileDateTimeSection(FileTimecodeDateTimeSection c)
-        : this(c.File, c.BeginDateTime, c.EndDateTime)
+    public FileDateTimeSection(FileTimecodeDateTimeSection src)
+        : this(src.File, src.BeginDateTime, src.EndDateTime)
     {
     }
 

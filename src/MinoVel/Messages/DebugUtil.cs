@@ -13,15 +13,15 @@ public static class DebugUtil
     const string CP = "core.dll";
 
     [DllImport(CP, EntryPoint = "debug_util__set_debug_var")]
-    private static extern void A(int p0);
+    private static extern void SetDebugVar(int value);
 
     [DllImport(CP, EntryPoint = "debug_util__get_debug_var")]
-    private static extern int A();
+    private static extern int GetDebugVar();
 
     public static int NativeDebugVar
     {
-        get => A();
-        set => A(value);
+        get => GetDebugVar();
+        set => SetDebugVar(value);
     }
 
     static object debugee;

@@ -677,48 +677,48 @@ public sealed class PathPolicy
         refusal = PathRefusal.None;
         stream = null;
 
-        FileStream n = null;
+        FileStream opened = null;
         // Decides whether a refusal deletes the file or only closes it, so an existing file the
         // caller didn't make is never removed.
-        bool o = false; // whether this call is the one that created the file
+        bool createdHere = false; // whether this call is the one that created the file
 
         if (mode == FileMode.Create)
         {
             // Open first so an existing file isn't truncated before it's
             // confirmed; create it only when nothing is there, and try again
             // if another process created it in between.
-            int p = 0;
+            int attempt = 0;
 
-            // At most three passes: the catch filter allows retries only while p is below 2, and
-            // on the third failure the IOException propagates.
-            while (n is null)
+            // At most three passes: the catch filter allows retries only while attempt is below 2,
+            // and on the third failure the IOException propagates.
+            while (opened is null)
             {
                 try
                 {
-                    n = new FileStream(resolved, FileMode.Open, access, share, bufferSize, options);
+                    opened = new FileStream(resolved, FileMode.Open, access, share, bufferSize, options);
                 }
                 catch (FileNotFoundException)
                 {
                     try
                     {
-                        n = new FileStream(resolved, FileMode.CreateNew, access, share, bufferSize, options);
-                        o = true;
+                        opened = new FileStream(resolved, FileMode.CreateNew, access, share, bufferSize, options);
+                        createdHere = true;
                     }
-                    catch (IOException) when (p < 2 && File.Exists(resolved))
+                    catch (IOException) when (attempt < 2 && File.Exists(resolved))
                     {
                         // Lost the creation to another process since the Open
                         // above failed; the next Open reports on what's there now.
                     }
                 }
 
-                p++;
+                attempt++;
             }
         }
         else
         {
-            n = new FileStream(resolved, mode, access, share, bufferSize, options);
+            opened = new FileStream(resolved, mode, access, share, bufferSize, options);
             // With CreateNew a successful open always means this call made the file.
-            o = mode == FileMode.CreateNew;
+            createdHere = mode == FileMode.CreateNew;
         }
 
         // The stream's own handle is what gets checked. On any failure the
@@ -727,17 +727,17 @@ public sealed class PathPolicy
         {
             // Checks the opened handle rather than the path, so a link swapped in after resolving
             // is judged by what was actually opened.
-            refusal = ConfirmHandle(roots, foundations, n.SafeFileHandle, resolved, access == FileAccess.Read ? PathAccess.Read : PathAccess.Write);
+            refusal = ConfirmHandle(roots, foundations, opened.SafeFileHandle, resolved, access == FileAccess.Read ? PathAccess.Read : PathAccess.Write);
 
             if (refusal != PathRefusal.None)
             {
-                if (o)
+                if (createdHere)
                 {
-                    RemoveRefusedNew(n);
+                    RemoveRefusedNew(opened);
                 }
                 else
                 {
-                    n.Dispose();
+                    opened.Dispose();
                 }
 
                 return false;
@@ -745,21 +745,21 @@ public sealed class PathPolicy
 
             // Truncation last: an existing file is only cut short once it's
             // been confirmed.
-            if (mode == FileMode.Create && !o)
+            if (mode == FileMode.Create && !createdHere)
             {
                 // A file that existed before is truncated only after confirmation, which gives
                 // Create its usual result without touching a refused file.
-                n.SetLength(0);
+                opened.SetLength(0);
             }
         }
         catch
         {
             // Covers exceptions from the check or the truncation, so the handle never leaks.
-            n.Dispose();
+            opened.Dispose();
             throw;
         }
 
-        stream = n;
+        stream = opened;
 
         return true;
     }

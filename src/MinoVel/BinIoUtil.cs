@@ -6,25 +6,24 @@ namespace MinoVel
 	{
 		public static void RunWithReader (System.Action<BinaryReader> action, System.Byte [] bytes)
 		{
-			using (var m = new MemoryStream (bytes))
+			using (var stream = new MemoryStream (bytes))
 			{
-				using (var d = new BinaryReader (m))
+				using (var reader = new BinaryReader (stream))
 				{
-					action (d);
-					return;
+					action (reader);
 				}
 			}
 		}
 
-		public static T GetWithReader <T> (System.Func<BinaryReader, T> Func, System.Byte [] bytes)
+		public static T GetWithReader <T> (System.Func<BinaryReader, T> func, System.Byte [] bytes)
 		{
-			using (var m = new MemoryStream (bytes))
+			using (var stream = new MemoryStream (bytes))
 			{
-				using (var d = new BinaryReader (m))
+				using (var reader = new BinaryReader (stream))
 				{
 					// The reader and stream are disposed on return, so the function must not hand
 					// back the reader or keep using it afterwards.
-					return Func (d);
+					return func (reader);
 				}
 			}
 		}
@@ -32,14 +31,14 @@ namespace MinoVel
 
 		public static byte [] GetBytesWithWriter (System.Action <BinaryWriter> action)
 		{
-			using (var m = new MemoryStream ())
+			using (var stream = new MemoryStream ())
 			{
-				using (var d = new BinaryWriter (m))
+				using (var writer = new BinaryWriter (stream))
 				{
-					action (d);
+					action (writer);
 					// ToArray is read while the writer is still open, so bytes the writer has
 					// buffered but not flushed may be left out of the result.
-					return m.ToArray ();
+					return stream.ToArray ();
 				}
 			}
 		}

@@ -613,9 +613,9 @@ namespace MinoVel.Collections
             OuterPolationMode outerPolationMode
         )
         {
-            var r = sortedItems.GetFloorIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key),
+            var floorResult = sortedItems.GetFloorIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key),
                 out var indexOfFloor);
-            if (r == SearchResult.CriticalFound)
+            if (floorResult == SearchResult.CriticalFound)
             {
                 return sortedItems[indexOfFloor];
             }
@@ -623,7 +623,7 @@ namespace MinoVel.Collections
             int indexOfCeil;
             // NotExisted here means the key is below the first key, since an empty list would
             // already fail in the Extrapolation branch only after Count checks.
-            if (r == SearchResult.NotExisted)
+            if (floorResult == SearchResult.NotExisted)
             {
                 indexOfFloor = 0;
                 switch (outerPolationMode)
@@ -654,10 +654,10 @@ namespace MinoVel.Collections
                 }
             }
 
-            var r2 = sortedItems.GetCeilIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key), out indexOfCeil);
+            var ceilResult = sortedItems.GetCeilIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key), out indexOfCeil);
             // The key lies above the last key; extrapolation uses the last two items, giving a
             // ratio above 1.
-            if (r2 == SearchResult.NotExisted)
+            if (ceilResult == SearchResult.NotExisted)
             {
                 var count = sortedItems.Count;
                 indexOfCeil = count - 1;
@@ -715,22 +715,22 @@ namespace MinoVel.Collections
             out TItem value
         )
         {
-            var r = sortedItems.GetFloorIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key),
+            var floorResult = sortedItems.GetFloorIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key),
                 out var indexOfFloor);
-            if (r == SearchResult.CriticalFound)
+            if (floorResult == SearchResult.CriticalFound)
             {
                 value = sortedItems[indexOfFloor];
                 return true;
             }
 
-            if (r == SearchResult.NotExisted)
+            if (floorResult == SearchResult.NotExisted)
             {
                 value = default;
                 return false;
             }
 
-            var r2 = sortedItems.GetCeilIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key), out var indexOfCeil);
-            if (r2 == SearchResult.NotExisted)
+            var ceilResult = sortedItems.GetCeilIndex(key, (item, key) => keyCompareFunc(getKeyFunc(item), key), out var indexOfCeil);
+            if (ceilResult == SearchResult.NotExisted)
             {
                 value = default;
                 return false;
@@ -1042,9 +1042,7 @@ namespace MinoVel.Collections
             }
 
             // Both bi and ei are inclusive, hence the + 1.
-            var res = sortedItems.GetRange(bi, ei + 1 - bi);
-
-            return res;
+            return sortedItems.GetRange(bi, ei + 1 - bi);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ public static class GeomUtil
     /// </summary>
     public static box3d_t GetBox3d(this IExpandToBox3d src)
     {
-        return new box3d_t(src); ;
+        return new box3d_t(src);
     }
 
     /// <inheritdoc cref="IExpandToBox3d.ExpandToBox3d(ref box3d_t)"/>
